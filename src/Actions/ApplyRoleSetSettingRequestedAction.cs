@@ -1,0 +1,10 @@
+/*
+ * A Redux action with no payload; its type alone is the signal.
+ */
+using Redux;
+
+namespace RoleSettingApp.Actions;
+
+public class ApplyRoleSetSettingRequestedAction: IAction
+{
+}

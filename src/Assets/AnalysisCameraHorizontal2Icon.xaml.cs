@@ -1,0 +1,13 @@
+/*
+ * Camera icon that inherits the three base brushes and loads its XAML in the constructor.
+ */
+namespace RoleSettingApp.Assets
+{
+    public partial class AnalysisCameraHorizontal2Icon : AnalysisCameraIconBase
+    {
+        public AnalysisCameraHorizontal2Icon()
+        {
+            InitializeComponent();
+        }
+    }
+}

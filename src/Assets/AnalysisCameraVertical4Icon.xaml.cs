@@ -1,0 +1,13 @@
+/*
+ * Vertical camera icon that inherits the base brushes and loads its XAML in the constructor.
+ */
+namespace RoleSettingApp.Assets
+{
+    public partial class AnalysisCameraVertical4Icon : AnalysisCameraIconBase
+    {
+        public AnalysisCameraVertical4Icon()
+        {
+            InitializeComponent();
+        }
+    }
+}

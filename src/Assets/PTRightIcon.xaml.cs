@@ -1,0 +1,26 @@
+/*
+ * User control with no behavior of its own; everything it displays is declared in its paired XAML.
+ */
+using System.Windows.Controls;
+
+namespace RoleSettingApp.Assets;
+
+/// <summary>
+/// PTRightIcon.xaml の相互作用ロジック
+/// </summary>
+public partial class PTRightIcon : UserControl
+{
+    #region コンストラクタ
+    /// <summary>
+    /// PTRightIcon コントロールクラスのインスタンスを
+    /// 初期化します。
+    /// </summary>
+    public PTRightIcon()
+    {
+        // Builds the element tree from the XAML; without this call the control would render empty.
+        InitializeComponent();
+
+        return;
+    }
+    #endregion
+}

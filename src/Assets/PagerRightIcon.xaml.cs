@@ -1,0 +1,25 @@
+/*
+ * User control with no behavior of its own; everything it displays is declared in its paired XAML.
+ */
+using System.Windows.Controls;
+
+namespace RoleSettingApp.Assets;
+
+/// <summary>
+/// PagerRightIcon.xaml の相互作用ロジック
+/// </summary>
+public partial class PagerRightIcon : UserControl
+{
+    #region コンストラクタ
+    /// <summary>
+    /// PagerRightIcon コントロールクラスのインスタンスを初期化します。
+    /// </summary>
+    public PagerRightIcon()
+    {
+        // Builds the element tree from the XAML; without this call the control would render empty.
+        InitializeComponent();
+
+        return;
+    }
+    #endregion
+}

@@ -1,0 +1,26 @@
+/*
+ * User control with no behavior of its own; everything it displays is declared in its paired XAML
+ * markup.
+ */
+using System.Windows.Controls;
+
+namespace RoleSettingApp.Assets;
+
+/// <summary>
+/// PanFramingAdjustmentIcon.xaml の相互作用ロジック
+/// </summary>
+public partial class PanFramingAdjustmentIcon : UserControl
+{
+    #region コンストラクタ
+    /// <summary>
+    ///PanFramingAdjustmentIcon  コントロールクラスのインスタンスを初期化します。
+    /// </summary>
+    public PanFramingAdjustmentIcon()
+    {
+        // Builds the element tree from the XAML; without this call the control would render empty.
+        InitializeComponent();
+
+        return;
+    }
+    #endregion
+}

@@ -1,0 +1,15 @@
+/*
+ * Baseline settings view code-behind that only loads its empty grid.
+ */
+using System.Windows.Controls;
+
+namespace RoleSettingApp.Views
+{
+    public partial class BaselineSetting : UserControl
+    {
+        public BaselineSetting()
+        {
+            InitializeComponent();
+        }
+    }
+}

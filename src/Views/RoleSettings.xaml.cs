@@ -1,0 +1,20 @@
+/*
+ * Code-behind for a user control; the constructor does nothing except load its XAML layout through
+ * InitializeComponent.
+ */
+using RoleSettingApp.ViewModels.Data;
+using System.Windows.Controls;
+
+namespace RoleSettingApp.Views
+{
+    /// <summary>
+    /// RoleSettings.xaml の相互作用ロジック
+    /// </summary>
+    public partial class RoleSettings : UserControl
+    {
+        public RoleSettings()
+        {
+            InitializeComponent();
+        }
+    }
+}
