@@ -6,9 +6,8 @@
  */
 using Redux;
 using RoleSettingApp.Models.Middlewares;
-using RoleSettingApp.Models.Settings.Camera;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Models.States.Standby;
+using static RoleSettingApp.Models.States.Standby;
 
 namespace RoleSettingApp.Actions
 {

@@ -18,7 +18,7 @@ namespace RoleSettingApp.Common
         /// instance differs from a real one: src1 holds ids 1 and 2, and src2 holds a changed 1 and
         /// a new 3. The result is ([src2's 1, src2's 3], [2]).
         /// </summary>
-        public static (List<T>, List<int>) DiffItems<T>(List<T> src1, List<T> src2) where T : IValueComparable, new()
+        public static (List<T> modify, List<int> remove) DiffItems<T>(List<T> src1, List<T> src2) where T : IValueComparable, new()
         {
             // This query is lazy, so each of the two queries below enumerates it again and repeats
             // every lookup.

@@ -6,6 +6,7 @@ using System.Numerics;
 using NLog;
 using System.Net.NetworkInformation;
 using System.Xml.Schema;
+using RoleSettingApp.Models.Middlewares;
 
 namespace RoleSettingApp.Models;
 

@@ -21,7 +21,7 @@ using RoleSettingApp.Models.States;
 using System;
 using System.Collections.Generic;
 using RoleSettingApp.Common;
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 
 namespace RoleSettingApp.ViewModels;
 

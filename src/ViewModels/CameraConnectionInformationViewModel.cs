@@ -21,7 +21,7 @@ using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using Redux;
 using RoleSettingApp.Common;
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Properties;
 

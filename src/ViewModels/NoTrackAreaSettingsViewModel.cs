@@ -16,7 +16,7 @@ using RoleSettingApp.Models.States;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 using System.Reactive.Linq;
 using RoleSettingApp.Properties;
 using System;

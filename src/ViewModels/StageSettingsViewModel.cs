@@ -16,7 +16,7 @@ using Prism.Mvvm;
 using Redux;
 using RoleSettingApp.Actions;
 using RoleSettingApp.Common;
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 using RoleSettingApp.Models.States;
 
 namespace RoleSettingApp.ViewModels

@@ -13,7 +13,7 @@ using NLog;
 using Redux;
 using RoleSettingApp.Actions;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Models.States.Standby;
+using static RoleSettingApp.Models.States.Standby;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -15,7 +15,7 @@ using RoleSettingApp.Actions;
 using RoleSettingApp.Models;
 using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Models.States.Standby;
+using static RoleSettingApp.Models.States.Standby;
 using RoleSettingApp.ViewModels.InformationPanel;
 using Application = System.Windows.Application;
 namespace RoleSettingApp.Models.Middlewares;

@@ -5,7 +5,7 @@
  * added.
  */
 using System.Text.Json.Serialization;
-using RoleSettingApp.Models.States.Standby;
+using static RoleSettingApp.Models.States.Standby;
 
 namespace RoleSettingApp.Models.Middlewares;
 

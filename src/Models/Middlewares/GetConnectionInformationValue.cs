@@ -3,7 +3,7 @@
  * returned when registered cameras are read back.
  */
 using System.Text.Json.Serialization;
-using RoleSettingApp.Models.States.Standby;
+using static RoleSettingApp.Models.States.Standby;
 
 namespace RoleSettingApp.Models.Middlewares;
 

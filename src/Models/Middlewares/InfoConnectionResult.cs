@@ -2,7 +2,7 @@
  * Carries the result of fetching a camera's connection info: an acquired flag, the MAC address and
  * the standby status.
  */
-using RoleSettingApp.Models.States.Standby;
+using static RoleSettingApp.Models.States.Standby;
 
 namespace RoleSettingApp.Models.Middlewares;
 

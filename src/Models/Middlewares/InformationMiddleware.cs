@@ -18,7 +18,7 @@ using RichCanvas.Controls.BaseClasses;
 using RoleSettingApp.Actions;
 using RoleSettingApp.Models.Events;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Models.States.Standby;
+using static RoleSettingApp.Models.States.Standby;
 using RoleSettingApp.Models.States.TallyLamp;
 using RoleSettingApp.Models.States.VirtualPtz;
 using RoleSettingApp.Utils;

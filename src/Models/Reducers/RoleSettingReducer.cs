@@ -12,10 +12,10 @@
  */
 using System.Collections.Generic;
 using System.Linq;
-using CommonLib;
 using Redux;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Actions;
+using Range = RoleSettingApp.Models.States.Range;
 
 namespace RoleSettingApp.Models.Reducers
 {

@@ -13,8 +13,7 @@ namespace RoleSettingApp.Models.Reducers
     using Redux;
     using RoleSettingApp.Actions;
     using RoleSettingApp.Models.States;
-    using RoleSettingApp.Models.States.Standby;
-    using RoleSettingApp.Models.Utilities;
+    using static RoleSettingApp.Models.States.Standby;
 
     /// <summary>
     /// リデューサのクラス

@@ -12,7 +12,7 @@ namespace RoleSettingApp.Models.States;
 
 public class McoState
 {
-    public MachineStatus? Status { get; set; }
+    public MachineStatus Status { get; set; }
     public LicenseStatus LicenseStatus { get; set; } = new();
     public Performance Performance { get; set; } = new();
     public List<RoleSet>? RoleSets { get; set; }

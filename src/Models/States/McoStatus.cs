@@ -4,6 +4,6 @@
 namespace RoleSettingApp.Models.States;
 public class McoStatus
 {
-    public MachineStatus? Status { get; set; }
+    public MachineStatus Status { get; set; }
     public Performance? Performance { get; set; }
 }

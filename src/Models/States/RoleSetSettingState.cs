@@ -22,8 +22,8 @@ public class RoleSetSettingState
             if(EditingStartSetting is not null  && RoleSetList is not null)
             {
                 var diff = Common.Utils.DiffItems(EditingStartSetting, RoleSetList);
-                var added = diff.added;
-                var deleted = diff.deleted;
+                var added = diff.modify;
+                var deleted = diff.remove;
 
                 return added.Count > 0 || deleted.Count > 0;
             }

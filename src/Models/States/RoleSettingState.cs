@@ -19,8 +19,8 @@ public class RoleSettingState
             if(EditingStartSetting is not null  && RoleList is not null)
             {
                 var diff = Common.Utils.DiffItems(EditingStartSetting, RoleList);
-                var added = diff.added;
-                var deleted = diff.deleted;
+                var added = diff.modify;
+                var deleted = diff.remove;
 
                 return added.Count > 0 || deleted.Count > 0;
             }

@@ -21,8 +21,8 @@ public class VirtualCameraSettingState
             if(EditingStartSetting is not null  && VirtualCameraList is not null)
             {
                 var diff = Common.Utils.DiffItems(EditingStartSetting, VirtualCameraList);
-                var added = diff.added;
-                var deleted = diff.deleted;
+                var added = diff.modify;
+                var deleted = diff.remove;
 
                 return added.Count > 0 || deleted.Count > 0;
             }

@@ -7,7 +7,7 @@
  * back. Bound commands are notified of clicks, parseable text changes and focus changes.
  */
 using Prism.Commands;
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 using System;
 using System.Windows;
 using System.Windows.Controls;

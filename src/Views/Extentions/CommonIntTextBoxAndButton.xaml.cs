@@ -9,7 +9,7 @@
  */
 using Prism.Commands;
 
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 
 using System;
 using System.Windows;

@@ -10,7 +10,7 @@
  */
 using Prism.Commands;
 
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 
 using System;
 using System.Globalization;

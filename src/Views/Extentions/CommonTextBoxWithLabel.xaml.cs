@@ -7,7 +7,7 @@
  * CurrentValue, which runs the check again.
  */
 using Prism.Commands;
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -8,7 +8,7 @@
  * again. Keyboard focus switches IsTextEditing for the bound source.
  */
 using Prism.Commands;
-using RoleSettingApp.Interactions.UseBehaviorSelector;
+using static RoleSettingApp.Interactions.UseBehaviorSelector;
 using RoleSettingApp.Models.States;
 using System;
 using System.Globalization;

@@ -11,7 +11,7 @@
 namespace RoleSettingApp.Views.Extentions
 {
     using Prism.Commands;
-    using RoleSettingApp.Interactions.UseBehaviorSelector;
+    using static RoleSettingApp.Interactions.UseBehaviorSelector;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -1,0 +1,10 @@
+/*
+ * Tells that the prerequisite verification could not be read.
+ */
+using Redux;
+
+namespace RoleSettingApp.Actions;
+
+public class VerificationFetchFailedAction : IAction
+{
+}

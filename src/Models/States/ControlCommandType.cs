@@ -1,0 +1,10 @@
+/*
+ * The EdgeBox control commands.
+ */
+namespace RoleSettingApp.Models.States;
+
+public enum ControlCommandType
+{
+    Start,
+    Stop
+}

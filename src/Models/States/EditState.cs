@@ -1,0 +1,12 @@
+/*
+ * The edit state of the role-set settings.
+ */
+namespace RoleSettingApp.Models.States;
+
+public enum EditState
+{
+    None,
+    Unedit,
+    Editing,
+    Applying
+}

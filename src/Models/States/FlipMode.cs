@@ -1,0 +1,10 @@
+/*
+ * The calibration's flip mode.
+ */
+namespace RoleSettingApp.Models.States;
+
+public enum FlipMode
+{
+    Auto,
+    Invert
+}

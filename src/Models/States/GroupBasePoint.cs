@@ -1,0 +1,11 @@
+/*
+ * The stage end a group index counts from.
+ */
+namespace RoleSettingApp.Models.States;
+
+public enum GroupBasePoint
+{
+    None,
+    StageLeftEnd,
+    StageRightEnd
+}

@@ -1,0 +1,10 @@
+/*
+ * How a follower's group is given.
+ */
+namespace RoleSettingApp.Models.States;
+
+public enum GroupType
+{
+    None,
+    Range
+}

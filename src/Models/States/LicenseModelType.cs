@@ -1,0 +1,13 @@
+/*
+ * The EdgeBox licence model.
+ */
+namespace RoleSettingApp.Models.States;
+
+public enum LicenseModelType
+{
+    None,
+    Trial,
+    Unit,
+    Term,
+    Permanent
+}

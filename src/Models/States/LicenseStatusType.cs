@@ -1,0 +1,12 @@
+/*
+ * The EdgeBox licence status.
+ */
+namespace RoleSettingApp.Models.States;
+
+public enum LicenseStatusType
+{
+    NotRegistered,
+    Valid,
+    ExpiringSoon,
+    Invalid
+}

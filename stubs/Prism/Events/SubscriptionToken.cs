@@ -1,0 +1,6 @@
+// Stand-in for Prism's SubscriptionToken: identifies one subscription to a PubSubEvent.
+namespace Prism.Events;
+
+public sealed class SubscriptionToken
+{
+}
