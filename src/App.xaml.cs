@@ -7,6 +7,11 @@
 using NLog;
 using Prism.DryIoc;
 using Prism.Ioc;
+using Prism.Services.Dialogs;
+using Redux;
+using RoleSettingApp.Models;
+using RoleSettingApp.Models.Middlewares;
+using RoleSettingApp.Models.States;
 using RoleSettingApp.Views;
 using System;
 using System.Diagnostics;
@@ -56,6 +61,25 @@ namespace RoleSettingApp
             return Container.Resolve<MainWindow>();
         }
 
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterInstance<ICameraProtocolFactory>(CameraProtocolFactory.Instance);
+            containerRegistry.RegisterInstance<IEdgeBoxProtocolFactory>(EdgeBoxProtocolFactory.Instance);
+            containerRegistry.RegisterInstance<IFileIO>(FileIO.Instance);
+            containerRegistry.RegisterInstance<IExecuteProcess>(ExecuteProcess.Instance);
+            containerRegistry.RegisterInstance<IWindowProcess>(WindowProcess.Instance);
+            containerRegistry.Register<IMonitorAlive, MonitorAliveInformation>("MonitorAliveInformation");
+            // Built on first resolve, from the main window's view model on the UI thread.
+            containerRegistry.RegisterSingleton<IStore<State>>(container => StoreFactory.Create(
+                containerRegistry,
+                container.Resolve<IFileIO>(),
+                container.Resolve<IDialogService>(),
+                container.Resolve<IExecuteProcess>(),
+                container.Resolve<IEdgeBoxProtocolFactory>(),
+                container.Resolve<ICameraProtocolFactory>(),
+                KeyBoardMiddleware.Instance.GetKey));
+        }
+
         private static Process? GetPreviousProcess()
         {
             var current = Process.GetCurrentProcess();
@@ -76,6 +100,8 @@ namespace RoleSettingApp
 
         private void PrismApplicationStartup(object sender, StartupEventArgs e)
         {
+            LoggerManager.InitializeLogger();
+
             Current.DispatcherUnhandledException += (o, eh) =>
             {
                 LogManager.GetCurrentClassLogger().Error(eh.Exception);

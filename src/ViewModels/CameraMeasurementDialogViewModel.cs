@@ -53,6 +53,9 @@ namespace RoleSettingApp.ViewModels
         private DisplayUnit _displayUnit;
 
         private DelegateCommand _onExecutekButtonClicked;
+        private DelegateCommand<string> _onSetMarkerPointClicked;
+        private DelegateCommand<string> _onReferMarkerPointClicked;
+        private DelegateCommand<bool?> _onFlipModeChanged;
         #endregion プライベート変数
 
         #region constructor
@@ -174,6 +177,12 @@ namespace RoleSettingApp.ViewModels
         public DelegateCommand OnExecuteButtonClicked
             => _onExecutekButtonClicked ??= new DelegateCommand(ExecuteButtonClicked, () => CanExecute)
                                             .ObservesProperty(() => CanExecute);
+
+        // Marker points "1".."5": record the selected camera's current position, or drive the camera back to it.
+        public DelegateCommand<string> OnSetMarkerPointClicked => _onSetMarkerPointClicked ??= new DelegateCommand<string>(SetMarkerPoint);
+        public DelegateCommand<string> OnReferMarkerPointClicked => _onReferMarkerPointClicked ??= new DelegateCommand<string>(ReferMarkerPoint);
+        // Checked is Invert, unchecked is Auto; ExecuteButtonClicked sends the stored mode.
+        public DelegateCommand<bool?> OnFlipModeChanged => _onFlipModeChanged ??= new DelegateCommand<bool?>(isInvert => _store.Dispatch(new FlipModeUpdateAction { FlipMode = isInvert == true ? FlipMode.Invert : FlipMode.Auto }));
         #endregion プロパティ
 
         #region methods
@@ -269,8 +278,29 @@ namespace RoleSettingApp.ViewModels
                 {
                     Distance = calibration.BaselineDistance,
                     FloorMarkerId = calibration.FloorMarkerId,
-                    FlipMode = FlipMode.Auto
+                    FlipMode = calibration.FlipMode
                 });
+        }
+
+        private void SetMarkerPoint(string markerId)
+        {
+            var state = _store.GetState();
+            // Nothing is recorded while no camera row is selected.
+            if (state.ApplicationState.SelectedCameraNo is int cameraId)
+            {
+                _store.Dispatch(new SetMarkerPointAction { CameraId = cameraId, IsOverheadCamera = state.CalibrationSettingState.IsOverheadCamera, MarkerId = int.Parse(markerId) });
+            }
+        }
+
+        private void ReferMarkerPoint(string markerId)
+        {
+            var state = _store.GetState();
+            var cameras = state.CalibrationSettingState.IsOverheadCamera ? state.CalibrationSettingState.Calibration.OverheadCameras : state.CalibrationSettingState.Calibration.Cameras;
+            var point = cameras?.FirstOrDefault(c => c.Id == state.ApplicationState.SelectedCameraNo)?.Points?.FirstOrDefault(p => p.Id == int.Parse(markerId));
+            if (point != null)
+            {
+                _store.Dispatch(new ReferMarkerPointAction { PanValue = point.Pan ?? 0, TiltValue = point.Tilt ?? 0 });
+            }
         }
 
         // State 変更検知ハンドラ

@@ -23,7 +23,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.Web;
 using System.Windows;
-using WvHttp = ExtTool.Library.CameraDriver.Wv.WvHttp;
 
 
 namespace RoleSettingApp.Models.Middlewares

@@ -16,7 +16,6 @@ using RoleSettingApp.Models;
 using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
 using static RoleSettingApp.Models.States.Standby;
-using RoleSettingApp.ViewModels.InformationPanel;
 using Application = System.Windows.Application;
 namespace RoleSettingApp.Models.Middlewares;
 

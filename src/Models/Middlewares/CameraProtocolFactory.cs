@@ -7,7 +7,6 @@
  * the protocol registry, never the HTTP channels.
  */
 using System.Collections.Concurrent;
-using RoleSettingApp.Database;
 using RoleSettingApp.Models.States;
 
 namespace RoleSettingApp.Models.Middlewares;
@@ -147,7 +146,7 @@ public class CameraProtocolFactory : ICameraProtocolFactory
         if (!this._httpCommunicationDict.TryGetValue(uniqueString, out var sharedCommunication))
         {
             // HttpClientとCookieContainerを作成して保存
-            httpCommunication = this._httpCommunicationDict[uniqueString] = isGuest ? new HttpCommunication(convertedMacAddress, ConnectionIpType.V4, isSave: false) : new HttpCommunication(convertedMacAddress, user, pass, ConnectionIpType.V4, isSave: false);
+            httpCommunication = this._httpCommunicationDict[uniqueString] = isGuest ? new HttpCommunication(convertedMacAddress, ConnectionIpType.V4, isLong: false) : new HttpCommunication(convertedMacAddress, user, pass, ConnectionIpType.V4, isLong: false);
             // The channel is always created for IPv4 with isSave false. The timeout is set only
             // when the channel is first created, so a shared channel keeps its existing settings.
             httpCommunication.Client.Timeout = TimeSpan.FromSeconds(secondsToAbandon);

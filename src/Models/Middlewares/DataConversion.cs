@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Validations;
 
 namespace RoleSettingApp.Models.Middlewares;
 
@@ -27,6 +26,8 @@ public class RolesResult : IEdgeBoxAccessResult
     public RolesResult()
     {
     }
+
+    public RolesResult(bool isSuccess, System.Net.HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage(), new()) { }
 
     /// <summary>
     /// The arguments are stored as given, with no checks; IsSuccess is not derived from statusCode,
@@ -65,6 +66,8 @@ public class McoSettingsResult : IEdgeBoxAccessResult
     {
     }
 
+    public McoSettingsResult(bool isSuccess, System.Net.HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage(), new()) { }
+
     public McoSettingsResult
     (
         bool isSuccess,
@@ -93,6 +96,8 @@ public class McoCamerasResult : IEdgeBoxAccessResult
     public McoCamerasResult()
     {
     }
+
+    public McoCamerasResult(bool isSuccess, System.Net.HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage(), new()) { }
 
     public McoCamerasResult
     (
@@ -123,6 +128,8 @@ public class OverheadCamerasResult : IEdgeBoxAccessResult
     public OverheadCamerasResult()
     {
     }
+
+    public OverheadCamerasResult(bool isSuccess, System.Net.HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage(), new()) { }
 
     public OverheadCamerasResult
     (

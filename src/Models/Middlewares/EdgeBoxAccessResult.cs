@@ -28,6 +28,7 @@ namespace RoleSettingApp.Models.Middlewares
         /// </summary>
         public HttpStatusCode StatusCode { get; set; } = HttpStatusCode.InternalServerError;
         public ControlResult() { }
+        public ControlResult(bool isSuccess, HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage()) { }
         /// <summary>
         /// DeviceMiddleware builds one this way as its default success for a camera update with
         /// nothing to send, with code "200" and message "Success.".
@@ -93,6 +94,7 @@ namespace RoleSettingApp.Models.Middlewares
     {
         public HttpStatusCode StatusCode { get; set; } = HttpStatusCode.InternalServerError;
         public ActiveRoleSetResult() { }
+        public ActiveRoleSetResult(bool isSuccess, HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage(), 0) { }
         public ActiveRoleSetResult(bool isSuccess, HttpStatusCode statusCode, ResponseMessage response, int value)
         {
             IsSuccess = isSuccess;
@@ -147,6 +149,7 @@ namespace RoleSettingApp.Models.Middlewares
     {
         public HttpStatusCode StatusCode { get; set; } = HttpStatusCode.InternalServerError;
         public VirtualCamerasResult() { }
+        public VirtualCamerasResult(bool isSuccess, HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage(), new()) { }
         public VirtualCamerasResult(bool isSuccess, HttpStatusCode statusCode, ResponseMessage response, List<VirtualCamera> value)
         {
             IsSuccess = isSuccess;
@@ -163,6 +166,7 @@ namespace RoleSettingApp.Models.Middlewares
     {
         public HttpStatusCode StatusCode { get; set; } = HttpStatusCode.InternalServerError;
         public RoleSetsResult() { }
+        public RoleSetsResult(bool isSuccess, HttpStatusCode statusCode) : this(isSuccess, statusCode, new ResponseMessage(), new()) { }
         public RoleSetsResult(bool isSuccess, HttpStatusCode statusCode, ResponseMessage response, List<RoleSet> value)
         {
             IsSuccess = isSuccess;

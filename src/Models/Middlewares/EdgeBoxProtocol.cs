@@ -11,7 +11,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Validations;
 
 namespace RoleSettingApp.Models.Middlewares;
 

@@ -10,26 +10,15 @@
  */
 using NLog;
 using Prism.Ioc;
-using PTZ;
-using PTZF.Controls;
 using Redux;
-using RichCanvas;
-using RichCanvas.Controls.BaseClasses;
 using RoleSettingApp.Actions;
-using RoleSettingApp.Models.Events;
 using RoleSettingApp.Models.States;
 using static RoleSettingApp.Models.States.Standby;
-using RoleSettingApp.Models.States.TallyLamp;
-using RoleSettingApp.Models.States.VirtualPtz;
-using RoleSettingApp.Utils;
-using RoleSettingApp.ViewModels.MainUserControls.CameraListArea.CameraListItem;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using TallyControlSetting.Util;
-using static RoleSettingApp.Models.States.VirtualPtz.VirtualPtzStartupScreen;
 
 namespace RoleSettingApp.Models.Middlewares
 {

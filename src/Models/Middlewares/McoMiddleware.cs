@@ -23,8 +23,6 @@ using System.Diagnostics;
 using System.Windows;
 using NLog;
 using Prism.Services.Dialogs;
-using RoleSettingApp.Models.Protocols.PoseDeviceSettingStatus;
-using RoleSettingApp.Models.Protocols.DeviceSettingStatus;
 using Microsoft.CSharp.RuntimeBinder;
 
 namespace RoleSettingApp.Models.Middlewares
@@ -68,6 +66,7 @@ namespace RoleSettingApp.Models.Middlewares
         private Task _settingInformationTask;
         private Task _analysisInformationTask;
         private Task _licenseStatusTask;
+        private Task _poseDeviceInformationTask;
 
         /// <summary>
         /// One source per loop. Each loop disposes its source and sets the field to null in its
@@ -288,7 +287,7 @@ namespace RoleSettingApp.Models.Middlewares
                 _licenseStatusTask = Task.Run(() => PollingLicenseStatusAsync(store, next, _licenseStatusTaskCancelTokenSource.Token));
 
                 _poseDeviceInformationTaskCancelTokenSource = new CancellationTokenSource();
-                _analysisInformationTask = Task.Run(() => PollingPoseDeviceInformationAsync(store, next, _poseDeviceInformationTaskCancelTokenSource.Token));
+                _poseDeviceInformationTask = Task.Run(() => PollingPoseDeviceInformationAsync(store, next, _poseDeviceInformationTaskCancelTokenSource.Token));
             });
 
             return action;
@@ -298,7 +297,7 @@ namespace RoleSettingApp.Models.Middlewares
         /// Runs when the status loop sees the device go Off. Clearing the version-mismatch guard
         /// lets that warning appear again on the next connection. A blank licence is posted so the
         /// licence display is reset: NotRegistered, no feature, no model and default dates. The
-        /// settings, analysis and licence loops are cancelled, while the status loop keeps running
+        /// settings, analysis, licence and pose loops are cancelled, while the status loop keeps running
         /// so it can notice the device coming back.
         /// </summary>
         private IAction EdgeBoxDisconnectedActionProc(Dispatcher next, IAction action)
@@ -322,6 +321,7 @@ namespace RoleSettingApp.Models.Middlewares
             _settingInformationTaskCancelTokenSource?.Cancel();
             _analysisInformationTaskCancelTokenSource?.Cancel();
             _licenseStatusTaskCancelTokenSource?.Cancel();
+            _poseDeviceInformationTaskCancelTokenSource?.Cancel();
 
             return next(action);
         }
@@ -1243,9 +1243,9 @@ namespace RoleSettingApp.Models.Middlewares
             }
             finally
             {
-                IsExecPollingSettingInformation = false;
-                _settingInformationTaskCancelTokenSource?.Dispose();
-                _settingInformationTaskCancelTokenSource = null;
+                IsExecPollingLicenseStatus = false;
+                _licenseStatusTaskCancelTokenSource?.Dispose();
+                _licenseStatusTaskCancelTokenSource = null;
             }
         }
 
@@ -2207,7 +2207,7 @@ namespace RoleSettingApp.Models.Middlewares
             }
             finally
             {
-                IsExecPollingAnalysisInformation = false;
+                IsExecPollingPoseDeviceInformation = false;
                 _poseDeviceInformationTaskCancelTokenSource?.Dispose();
                 _poseDeviceInformationTaskCancelTokenSource = null;
             }

@@ -15,8 +15,6 @@ namespace RoleSettingApp.Models.Middlewares
     using NLog;
     using Redux;
     using RoleSettingApp.Actions;
-    using RoleSettingApp.Models.Cameras;
-    using RoleSettingApp.Models.Factories;
     using RoleSettingApp.Models.States;
     using System;
     using System.Collections.Concurrent;

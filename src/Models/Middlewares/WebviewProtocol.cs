@@ -21,6 +21,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Media.Imaging;
 using Prism.Ioc;
 using RoleSettingApp.Actions;
 using NLog;
@@ -106,6 +107,57 @@ public class WebviewProtocol : CameraProtocol
     {
         return _isVideolessSession;
     }
+    /// <summary>
+    /// Fetches frames on the stored session until the token is cancelled, each decoded and handed
+    /// to the callback; a failed fetch ends the loop with a failure, flagged as standby when the
+    /// camera says it is in or switching to standby.
+    /// </summary>
+    public override async Task FetchVideoStream(Action<bool, BitmapImage, bool> callback, bool isFpsLimited, CancellationToken token)
+    {
+        var interval = isFpsLimited ? 200 : 33;
+        try
+        {
+            while (!token.IsCancellationRequested)
+            {
+                using var fr = await Http.Fetch(ToUrlString(new Query
+                {
+                    Command = "image.cgi",
+                    Parameters = new Dictionary<string, string> { { "s", _session } }
+                }, "-wvhttp-01-"), token);
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
+                if (!fr.IsSuccess || ContainErrorHeader(fr))
+                {
+                    callback(false, null, ContainStandbyHeader(fr) || ContainSwitchStandbyHeader(fr));
+                    return;
+                }
+
+                using var stream = new MemoryStream();
+                await (await fr.GetStream()).CopyToAsync(stream, token);
+                stream.Position = 0;
+                var image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.StreamSource = stream;
+                image.EndInit();
+                image.Freeze();
+                callback(true, image, false);
+                await Task.Delay(interval, token);
+            }
+        }
+        catch (Exception e) when (e is OperationCanceledException || token.IsCancellationRequested)
+        {
+            LogManager.GetCurrentClassLogger().Info(e);
+        }
+        catch (Exception e)
+        {
+            LogManager.GetCurrentClassLogger().Info(e);
+            callback(false, null, false);
+        }
+    }
+
 
     public override async Task GetInformation(Action<bool, Dictionary<string, string>> callback, CancellationToken token)
     {

@@ -1,0 +1,12 @@
+/*
+ * The prerequisite verification reply.
+ */
+using System.Text.Json.Serialization;
+
+namespace RoleSettingApp.Models.Middlewares;
+
+public class GetVerificationValue
+{
+    [JsonPropertyName("verification")]
+    public VerificationValue? Verification { get; set; }
+}
