@@ -9,6 +9,7 @@ using Prism.DryIoc;
 using Prism.Ioc;
 using Prism.Services.Dialogs;
 using Redux;
+using RoleSettingApp.Interactions;
 using RoleSettingApp.Models;
 using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
@@ -69,6 +70,7 @@ namespace RoleSettingApp
             containerRegistry.RegisterInstance<IExecuteProcess>(ExecuteProcess.Instance);
             containerRegistry.RegisterInstance<IWindowProcess>(WindowProcess.Instance);
             containerRegistry.Register<IMonitorAlive, MonitorAliveInformation>("MonitorAliveInformation");
+            containerRegistry.RegisterSingleton<ICommonFileDialogService, CommonFileDialogService>();
             // Built on first resolve, from the main window's view model on the UI thread.
             containerRegistry.RegisterSingleton<IStore<State>>(container => StoreFactory.Create(
                 containerRegistry,

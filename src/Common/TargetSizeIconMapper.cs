@@ -11,6 +11,19 @@ namespace RoleSettingApp.Common
 {
     public static class TargetSizeIconMapper
     {
+        /// <summary>
+        /// The target size range of a follower, and of a follower following by close-up.
+        /// </summary>
+        public const double MinThreshold = AppDefinitions.RoleFollowerTargetSizeMinValue;
+        public const double MaxThreshold = AppDefinitions.RoleFollowerTargetSizeMaxValue;
+        public const double MinThresholdForCloseUp = AppDefinitions.RoleFollowerCloseUpFollowingONTargetSizeMinValue;
+        public const double MaxThresholdForCloseUp = AppDefinitions.RoleFollowerCloseUpFollowingONTargetSizeMaxValue;
+
+        /// <summary>
+        /// Maps a value of the follower's target size range.
+        /// </summary>
+        public static TargetSize MapIntToTargetSizeEnum(int value) => MapIntToTargetSizeEnum(value, MinThreshold, MaxThreshold);
+
         public static TargetSize MapIntToTargetSizeEnum(int value, double minValue, double maxValue)
         {
             // これまでのルール同様Enumで定義されている値が大き方から小さい方の順にソートしてある前提。

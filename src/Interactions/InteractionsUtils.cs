@@ -4,11 +4,22 @@
  */
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace RoleSettingApp.Interactions;
 
 public class InteractionsUtils
 {
+    /// <summary>
+    /// Ctrl with A, C, V, X or Z (select all, copy, paste, cut, undo) passes through the input
+    /// filters; pasted text is still checked on pasting.
+    /// </summary>
+    public static bool IsAllowedCtrlPlusKey(ModifierKeys modifiers, Key key)
+    {
+        return modifiers == ModifierKeys.Control
+            && key is Key.A or Key.C or Key.V or Key.X or Key.Z;
+    }
+
     public static void OnNumericDecimalPasting(
         TextBox textBox,
         DataObjectPastingEventArgs e,

@@ -12,10 +12,10 @@ using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Shape = RoleSettingApp.Models.States.Shape;
 using Prism.Commands;
 using Prism.Mvvm;
 using Redux;
-using RoleSettingApp.Action;
 using RoleSettingApp.Common;
 using RoleSettingApp.Interactions;
 using RoleSettingApp.Models.Middlewares;
@@ -245,7 +245,7 @@ public class AnalysisDrawingAreaViewModel : BindableBase
 
         boundingBoxes.AddRange(
             noTrackAreas
-                .Where(a => a.Shape != NoTrackAreaShape.Circle)
+                .Where(a => a.Shape != Shape.Circle)
                 .Select(GetNoTrackAreaBounds));
 
         boundingBoxes.AddRange(
@@ -408,7 +408,7 @@ public class AnalysisDrawingAreaViewModel : BindableBase
     {
         var noTrackAreaObjects = new List<NoTrackAreaObject>();
 
-        if (noTrackArea.Shape != NoTrackAreaShape.Circle)
+        if (noTrackArea.Shape != Shape.Circle)
         {
             var profile = CalibrationParameterResolver.Resolve(DisplayUnit);
 

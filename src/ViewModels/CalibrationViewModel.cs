@@ -273,7 +273,7 @@ namespace RoleSettingApp.ViewModels
             var stageValid = IsCalibrationSettingValid(state.ModStage.Width.CmToM(), state.ModStage.Height.CmToM(), state.ModStage.HorizontalOffset.CmToM(), state.ModStage.VerticalOffset.CmToM(), profile);
             // Areas whose shape is None are skipped. An empty list, or one with only None shapes,
             // makes All return true.
-            var noTrakcAreasValid = state.ModNoTrackAreas.Where(a => a.Shape != NoTrackAreaShapeType.None).All(a => IsCalibrationSettingValid(a.Width.CmToM(), a.Height.CmToM(), a.HorizontalOffset.CmToM(), a.VerticalOffset.CmToM(), profile));
+            var noTrakcAreasValid = state.ModNoTrackAreas.Where(a => a.Shape != Shape.None).All(a => IsCalibrationSettingValid(a.Width.CmToM(), a.Height.CmToM(), a.HorizontalOffset.CmToM(), a.VerticalOffset.CmToM(), profile));
             // Valid values alone are not enough; with no pending difference there is nothing to
             // register, so the button stays off.
             CanRegisterMco = state.HasDifference && stageValid && noTrakcAreasValid;

@@ -5,7 +5,6 @@
  */
 using Prism.Mvvm;
 using Redux;
-using RoleSettingApp.Context;
 using RoleSettingApp.Models.States;
 using System;
 using System.Reactive.Linq;

@@ -21,15 +21,6 @@ using RoleSettingApp.Models.States;
 namespace RoleSettingApp.ViewModels;
 
 /// <summary>
-/// Wraps a single enum value in a reference type so each tally lock mode can be shown as an item in
-/// a bound collection.
-/// </summary>
-public class ObservableTallyLockMode
-{
-    public TallyLockMode Value { get; set; }
-}
-
-/// <summary>
 /// モニタリングメニューの状態を管理するViewModelクラスです。
 /// </summary>
 public class MonitoringMenuViewModel : BindableBase

@@ -14,8 +14,6 @@ using RichCanvas;
 using RoleSettingApp.Common;
 using RoleSettingApp.Interactions;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Reducers;
-using RoleSettingApp.Selectors;
 using RoleSettingApp.ViewModels.Extensions;
 using System;
 using System.Collections.Generic;
@@ -239,7 +237,7 @@ namespace RoleSettingApp.ViewModels
             var rects = new List<BoundingBox>();
 
             rects.Add(GetStageBounds(stage));
-            rects.AddRange(noTrackAreas.Where(a => a.Shape != NoTrackShapeType.None).Select(GetNoTrackAreaBounds));
+            rects.AddRange(noTrackAreas.Where(a => a.Shape != Shape.None).Select(GetNoTrackAreaBounds));
             // Cameras can be rotated, so their icon diagonal (about 61.6 px for 50 × 36) is used
             // for both extents, so a rotated icon still fits inside the box.
             rects.AddRange(cameras.Where(c => c.Position?.X != null && c.Position?.Y != null).Select(c => GetPositionBounds(c.Position, Diagonal(_cameraSize.Width, _cameraSize.Height), Diagonal(_cameraSize.Width, _cameraSize.Height))));
@@ -490,7 +488,7 @@ namespace RoleSettingApp.ViewModels
         {
             // A shape-less area still adds a zero-size item, so every entry in ModNoTrackAreas
             // yields exactly one item.
-            if (noTrackArea.Shape == NoTrackShapeType.None)
+            if (noTrackArea.Shape == Shape.None)
             {
                 return new NoTrackAreaObject()
                 {

@@ -10,7 +10,6 @@
  */
 using Prism.Commands;
 using Prism.Mvvm;
-using Prism.Regions;
 using Redux;
 using RoleSettingApp.Actions;
 using RoleSettingApp.Models.States;

@@ -10,12 +10,10 @@ using Prism.Commands;
 using Prism.Mvvm;
 using System;
 using RoleSettingApp.Models.States;
-using static System.Runtime.InteropServices.JavaScript.JSType;
 using System.Windows;
 using Redux;
 using RoleSettingApp.Actions;
 using Prism.Events;
-using RoleSettingApp.Contents;
 
 namespace RoleSettingApp.ViewModels {
     public class ObservableOverheadCamera : BindableBase {

@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using RoleSettingApp.Actions;
-using static System.Runtime.InteropServices.JavaScript.JSType;
 
 namespace RoleSettingApp.ViewModels {
     public class ObservableRole : BindableBase {

@@ -9,9 +9,7 @@
  */
 using Prism.Mvvm;
 using Redux;
-using RoleSettingApp.Models.Extensions;
 using RoleSettingApp.Models.States;
-using RoleSettingApp.Models.States.Extensions;
 using System.Runtime.CompilerServices;
 using RoleSettingApp.ViewModels.Extensions;
 using RoleSettingApp.Properties;

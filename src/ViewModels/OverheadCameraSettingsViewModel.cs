@@ -17,7 +17,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Ioc;
 using Prism.Services.Dialogs;
-using Utils.Extensions;
 using OverheadCamera = RoleSettingApp.Models.States.Camera;
 using DeviceCameraSettingsEditedCamera = RoleSettingApp.Models.States.DeviceCameraSettingsEditedCamera;
 using RoleSettingApp.Actions;

@@ -8,7 +8,6 @@ using RoleSettingApp.Models.States;
 using Prism.Mvvm;
 using System.Reactive.Linq;
 using System.Linq;
-using Utils.Extensions;
 using Redux;
 
 namespace RoleSettingApp.ViewModels

@@ -13,7 +13,7 @@ using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using RoleSettingApp.Actions;
 using RoleSettingApp.Models.States;
-using Utils.Extensions;
+using System.Reactive.Linq;
 
 namespace RoleSettingApp.ViewModels
 {

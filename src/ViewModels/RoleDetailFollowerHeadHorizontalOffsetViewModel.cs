@@ -12,7 +12,6 @@ using System.Linq.Expressions;
 using Prism.Commands;
 using Redux;
 using RoleSettingApp.Actions;
-using RoleSettingApp.Extensions.System;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Properties;
 using State = RoleSettingApp.Models.States.State;

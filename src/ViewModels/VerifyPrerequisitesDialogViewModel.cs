@@ -16,7 +16,6 @@ using Prism.Services.Dialogs;
 using Redux;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Properties;
-using RoleSettingApp.Utils;
 
 namespace RoleSettingApp.ViewModels
 {

@@ -2,7 +2,6 @@
  * Code-behind for a user control; the constructor does nothing except load its XAML layout through
  * InitializeComponent.
  */
-using RoleSettingApp.ViewModels.Data;
 using System.Windows.Controls;
 
 namespace RoleSettingApp.Views

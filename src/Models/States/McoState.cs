@@ -22,7 +22,7 @@ public class McoState
     public McoSettings Settings { get; set; } = new();
     public List<McoCamera> Cameras { get; set; } = [];
     public Verification Verification { get; set; } = new();
-    public VerificationFetchStatus? VerificationFetchState { get; set; }
+    public VerificationFetchStatus VerificationFetchState { get; set; }
     public ControlResult ActiveRoleResult { get; set; } = new();
     public SetCommandResult CamerasResult { get; set; } = new();
     public SetCommandResult OverheadCamerasResult { get; set; } = new();

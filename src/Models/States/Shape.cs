@@ -6,5 +6,6 @@ namespace RoleSettingApp.Models.States;
 public enum Shape
 {
     None,
-    Rectangle
+    Rectangle,
+    Circle
 }

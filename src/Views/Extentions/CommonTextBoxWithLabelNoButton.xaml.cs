@@ -305,7 +305,7 @@ public partial class CommonTextBoxWithLabelNoButton : System.Windows.Controls.Us
         // MinValue must not exceed MaxValue or Math.Clamp throws. The clamped value is converted
         // to centimetres for DisplayUnit and back, then rounded and formatted to DecimalDigits;
         // with MaxValue 100, "150" enters the conversion as 100.
-        decimal cmValue = Common.DisplayUnitLength.DisplayValueToCm((decimal)Math.Clamp((double)result, MinValue, MaxValue), DisplayUnit);
+        int cmValue = Common.DisplayUnitLength.DisplayValueToCm((decimal)Math.Clamp((double)result, MinValue, MaxValue), DisplayUnit);
         decimal displayValue = Common.DisplayUnitLength.CmToDisplayValue(cmValue, DisplayUnit);
         string formattedValue = Common.DisplayUnitLength.Format(Common.DisplayUnitLength.RoundToDisplayDecimals(displayValue, DecimalDigits), DecimalDigits);
 

@@ -12,7 +12,7 @@ namespace Prism.Services.Dialogs;
 /// window when CanCloseDialog allows; on close the view model hears OnDialogClosed, then the callback
 /// gets the result (ButtonResult.None when no result was requested).
 /// </summary>
-public class DialogService : IDialogService
+internal sealed class DialogService : IDialogService
 {
     private readonly IContainerProvider _container;
 

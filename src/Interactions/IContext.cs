@@ -1,0 +1,8 @@
+/*
+ * The context of an interaction request.
+ */
+namespace RoleSettingApp.Interactions;
+
+public interface IContext
+{
+}
