@@ -13,6 +13,7 @@ using RoleSettingApp.Interactions;
 using RoleSettingApp.Models;
 using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
+using RoleSettingApp.ViewModels;
 using RoleSettingApp.Views;
 using System;
 using System.Diagnostics;
@@ -71,6 +72,14 @@ namespace RoleSettingApp
             containerRegistry.RegisterInstance<IWindowProcess>(WindowProcess.Instance);
             containerRegistry.Register<IMonitorAlive, MonitorAliveInformation>("MonitorAliveInformation");
             containerRegistry.RegisterSingleton<ICommonFileDialogService, CommonFileDialogService>();
+            containerRegistry.RegisterDialog<MessageDialog, MessageDialogViewModel>("MessageDialog");
+            containerRegistry.RegisterDialog<ExportDialog, ExportDialogViewModel>("ExportDialog");
+            containerRegistry.RegisterDialog<ImportDialog, ImportDialogViewModel>("ImportDialog");
+            containerRegistry.RegisterDialog<CameraConnectionInformation, CameraConnectionInformationViewModel>("CameraConnectionInformation");
+            containerRegistry.RegisterDialog<PoseDeviceInfoDialog, PoseDeviceInfoDialogViewModel>("PoseDeviceInfoDialog");
+            containerRegistry.RegisterDialog<PtzSettingDialog, PtzSettingDialogViewModel>("PtzSettingDialog");
+            containerRegistry.RegisterDialog<CameraMeasurementDialog, CameraMeasurementDialogViewModel>("CameraMeasurementDialog");
+            containerRegistry.RegisterDialog<VerifyPrerequisitesDialog, VerifyPrerequisitesDialogViewModel>("VerifyPrerequisitesDialog");
             // Built on first resolve, from the main window's view model on the UI thread.
             containerRegistry.RegisterSingleton<IStore<State>>(container => StoreFactory.Create(
                 containerRegistry,

@@ -94,13 +94,13 @@ namespace RoleSettingApp.ViewModels
 
         public void OnDialogClosed()
         {
+            _store.Dispatch(new UpdateIsPoseDeviceInfoDialogOpenedAction { IsOpened = false });
             Dispose();
         }
 
         public void OnDialogOpened(IDialogParameters parameters)
         {
-            // The matching false flag is dispatched only in CloseDialog, which the OK command
-            // calls.
+            // The matching false flag is dispatched in OnDialogClosed, however the dialog closes.
             _store.Dispatch(new UpdateIsPoseDeviceInfoDialogOpenedAction { IsOpened = true });
         }
 
@@ -140,7 +140,6 @@ namespace RoleSettingApp.ViewModels
 
         private void CloseDialog()
         {
-            _store.Dispatch(new UpdateIsPoseDeviceInfoDialogOpenedAction { IsOpened = false });
             RequestClose?.Invoke(new DialogResult());
         }
     }
