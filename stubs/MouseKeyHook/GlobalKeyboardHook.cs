@@ -1,5 +1,6 @@
 // Stand-in for MouseKeyHook's global hook: a WH_KEYBOARD_LL hook raising key events with the raw
-// virtual-key code.
+// virtual-key code. The hook is installed on Windows only: elsewhere no global hook exists, so no
+// key events come from the system.
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -22,7 +23,7 @@ internal sealed class GlobalKeyboardHook : IKeyboardMouseEvents
     public GlobalKeyboardHook()
     {
         _hookProc = OnKeyboardEvent;
-        _hookHandle = SetWindowsHookEx(_whKeyboardLl, _hookProc, GetModuleHandle(null), 0);
+        _hookHandle = OperatingSystem.IsWindows() ? SetWindowsHookEx(_whKeyboardLl, _hookProc, GetModuleHandle(null), 0) : IntPtr.Zero;
     }
 
     private delegate IntPtr HookProc(int nCode, IntPtr wParam, IntPtr lParam);

@@ -1,6 +1,7 @@
-// Loads the stand-ins of WindowsBase and PresentationFramework (stubs/) from beside the tests, so
-// that the middlewares, which touch Point, Size and Application.Current, run here. The runtime's
-// own WindowsBase is an older facade, so the stand-ins go into a context of its own.
+// Loads the test stand-ins of WindowsBase, PresentationFramework and System.Windows.Forms (stubs/)
+// from beside the tests, so that the middlewares, which touch Point, Size, Application.Current and
+// the key types, run here. The runtime's own WindowsBase is an older facade, so the stand-ins go
+// into a context of their own.
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -15,7 +16,7 @@ public static class WpfStandInLoader
     {
         var wpf = new AssemblyLoadContext("wpf");
         AssemblyLoadContext.Default.Resolving += (context, name) =>
-            name.Name is "WindowsBase" or "PresentationFramework"
+            name.Name is "WindowsBase" or "PresentationFramework" or "System.Windows.Forms"
                 ? wpf.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "wpf", name.Name + ".dll"))
                 : null;
         StartApplication();

@@ -1,0 +1,263 @@
+// The keyboard shortcuts (J16) through the store as the program builds it, with the keyboard
+// middleware the program passes. No global hook exists here, so the keys are raised on the hook the
+// middleware holds, as the system would deliver them; their effect is read from the state and from
+// the stand-in EdgeBox the program is pointed at.
+using System.Reflection;
+using System.Text.Json.Nodes;
+using System.Windows.Forms;
+using EdgeBoxStandIn;
+using Redux;
+using RoleSettingApp.Actions;
+using RoleSettingApp.Models;
+using RoleSettingApp.Models.Middlewares;
+using RoleSettingApp.Models.States;
+using RoleSettingApp.Tests.Support;
+using Xunit;
+
+namespace RoleSettingApp.Tests;
+
+public class KeyBoardTests : IDisposable
+{
+    /// <summary>
+    /// Long enough for a start or stop that should not happen to reach the EdgeBox on loopback.
+    /// </summary>
+    private const int _quietMs = 1000;
+
+    private readonly UiContext _ui = new();
+    private readonly StandInServer _server = new(StandInServer.GetFreePort(), []);
+    private readonly TestWindowProcess _window = new();
+    private readonly HashSet<Keys> _held = [];
+    private readonly object _hook;
+    private readonly IStore<State> _store;
+
+    public KeyBoardTests()
+    {
+        _server.Start();
+        var roleSets = new JsonArray(Enumerable.Range(1, 20).Select(id => (JsonNode)new JsonObject { ["id"] = id }).ToArray());
+        _server.EdgeBox.Handle("POST", "/-wvedge-/mco/role-sets", new JsonObject { ["roleSets"] = roleSets }.ToJsonString());
+
+        KeyBoardMiddleware.Instance.SetWindowProcess(_window);
+        _hook = typeof(KeyBoardMiddleware).GetField("_globalHook", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(KeyBoardMiddleware.Instance)!;
+        _store = _ui.Invoke(() => StoreFactory.Create(
+            null!, FileIO.Instance, new RecordingDialogService(), ExecuteProcess.Instance,
+            EdgeBoxProtocolFactory.Instance, CameraProtocolFactory.Instance, KeyBoardMiddleware.Instance.GetKey));
+
+        Dispatch(new SystemConnectionSettingsApplyBuutonClickedAction
+        {
+            Value = new SystemConnection { Address = new IpAddress { V4 = "127.0.0.1" }, PortNo = _server.EdgeBoxPort },
+        });
+        Dispatch(new AfterSystemConnectionSettingsApplyBuutonClickedAction());
+        Dispatch(new MenuTabSelectChangedAction { SelectedTab = MenuTab.MonitoringSetting });
+    }
+
+    public void Dispose()
+    {
+        foreach (var key in _held.ToList())
+        {
+            Up(key);
+        }
+        _ui.Dispose();
+        _server.Dispose();
+    }
+
+    private void Dispatch(IAction action) => _ui.Dispatch(_store, action);
+
+    private State State => _ui.Invoke(_store.GetState);
+
+    private string TallyLock => JsonNode.Parse(_server.EdgeBox.Read("mco/settings"))!["tallyLock"]!.GetValue<string>();
+
+    /// <summary>
+    /// What the status loop posts each second.
+    /// </summary>
+    private void Status(MachineStatus status, int activeRoleSet = 0) =>
+        Dispatch(new McoStatusFetchedAction { Status = status, ActiveRoleSet = activeRoleSet });
+
+    /// <summary>
+    /// Raises the hook's event through its backing delegate on the UI thread, where the system
+    /// delivers it; returns whether a handler marked the key handled.
+    /// </summary>
+    private bool Raise(string eventName, Keys key)
+    {
+        var handler = (KeyEventHandler?)_hook.GetType().GetField(eventName, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(_hook);
+        var e = new KeyEventArgs(key);
+        _ui.Invoke(() => handler!(_hook, e));
+        return e.Handled;
+    }
+
+    private bool Down(Keys key)
+    {
+        _held.Add(key);
+        return Raise("KeyDown", key);
+    }
+
+    private void Up(Keys key)
+    {
+        _held.Remove(key);
+        Raise("KeyUp", key);
+    }
+
+    /// <summary>
+    /// Presses the keys in order and releases them in reverse; returns whether the last key-down
+    /// was handled.
+    /// </summary>
+    private bool Press(params Keys[] keys)
+    {
+        var handled = false;
+        foreach (var key in keys)
+        {
+            handled = Down(key);
+        }
+        foreach (var key in keys.Reverse())
+        {
+            Up(key);
+        }
+        return handled;
+    }
+
+    private static bool WaitUntil(Func<bool> condition, int timeoutMs = 10000)
+    {
+        var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+        while (DateTime.UtcNow < deadline)
+        {
+            if (condition())
+            {
+                return true;
+            }
+            Thread.Sleep(50);
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Whether the condition still holds throughout the quiet time.
+    /// </summary>
+    private static bool HoldsFor(Func<bool> condition) => !WaitUntil(() => !condition(), _quietMs);
+
+    private bool EdgeBoxRuns(int roleSetId) => _server.EdgeBox.Status == "RUNNING" && _server.EdgeBox.ActiveRoleSetId == roleSetId;
+
+    private bool EdgeBoxIdle() => _server.EdgeBox.Status == "IDLE";
+
+    /// <summary>
+    /// Starts the role set on the EdgeBox itself, as another operator would.
+    /// </summary>
+    private void RunOnEdgeBox(int roleSetId)
+    {
+        _server.EdgeBox.Handle("POST", "/-wvedge-/mco/active-role-set", new JsonObject { ["id"] = roleSetId }.ToJsonString());
+        _server.EdgeBox.Handle("GET", "/-wvedge-/mco/start", string.Empty);
+    }
+
+    [Fact]
+    public void J16_KeysOnTheMonitoringTab_PageStartTallyLockAndStop()
+    {
+        Status(MachineStatus.Idle);
+
+        Assert.True(Press(Keys.Right));
+        Assert.Equal(2, State.ApplicationState.CurrentMonitoringMenuPage);
+        Assert.True(Press(Keys.D3));
+        Assert.True(WaitUntil(() => EdgeBoxRuns(13)));
+        Assert.True(_ui.WaitFor(_store, s => s.McoState.StartResult.IsSuccess));
+
+        Status(MachineStatus.Running, 13);
+        Press(Keys.T);
+        Assert.True(WaitUntil(() => TallyLock == "ON"));
+        Press(Keys.Q);
+        Assert.True(WaitUntil(EdgeBoxIdle));
+        Press(Keys.Left);
+        Assert.Equal(1, State.ApplicationState.CurrentMonitoringMenuPage);
+    }
+
+    [Fact]
+    public void InactiveWindow_IgnoresSingleKeys_CtrlAltCombinationsStillAct()
+    {
+        Status(MachineStatus.Idle);
+        _window.IsActive = false;
+
+        Assert.False(Press(Keys.D4));
+        Assert.False(Press(Keys.Right));
+        Assert.Equal(1, State.ApplicationState.CurrentMonitoringMenuPage);
+        Assert.True(HoldsFor(EdgeBoxIdle));
+
+        Press(Keys.LControlKey, Keys.LMenu, Keys.D5);
+        Assert.True(WaitUntil(() => EdgeBoxRuns(5)));
+
+        // The settings loop reports the tally lock on, so Ctrl+Alt+T turns it off.
+        _server.EdgeBox.Handle("POST", "/-wvedge-/mco/settings", new JsonObject { ["tallyLock"] = "ON" }.ToJsonString());
+        Dispatch(new SettingInformationFetchedAction
+        {
+            McoSettings = new McoSettings { TallyLock = OnOff.On },
+            CalibrationSetting = new CalibrationSettingState(),
+        });
+        Press(Keys.LControlKey, Keys.LMenu, Keys.T);
+        Assert.True(WaitUntil(() => TallyLock == "OFF"));
+
+        Status(MachineStatus.Running, 5);
+        Press(Keys.LControlKey, Keys.LMenu, Keys.Q);
+        Assert.True(WaitUntil(EdgeBoxIdle));
+    }
+
+    [Fact]
+    public void EdgeBoxBooting_IgnoresKeys()
+    {
+        Status(MachineStatus.Booting);
+
+        Press(Keys.D2);
+        Press(Keys.Right);
+        Press(Keys.LControlKey, Keys.LMenu, Keys.D3);
+
+        Assert.Equal(1, State.ApplicationState.CurrentMonitoringMenuPage);
+        Assert.True(HoldsFor(EdgeBoxIdle));
+    }
+
+    [Fact]
+    public void Q_StopsOnlyWhileRunning()
+    {
+        RunOnEdgeBox(1);
+        Status(MachineStatus.Idle);
+
+        Press(Keys.Q);
+        Assert.True(HoldsFor(() => EdgeBoxRuns(1)));
+
+        Status(MachineStatus.Running, 1);
+        Press(Keys.Q);
+        Assert.True(WaitUntil(EdgeBoxIdle));
+    }
+
+    [Fact]
+    public void CtrlAltWinDigit_StartsTheSetTenHigher()
+    {
+        Status(MachineStatus.Idle);
+
+        Press(Keys.LControlKey, Keys.LMenu, Keys.LWin, Keys.NumPad0);
+
+        Assert.True(WaitUntil(() => EdgeBoxRuns(20)));
+    }
+
+    [Fact]
+    public void HeldCombination_FiresOnceUntilTheDigitIsReleased()
+    {
+        Status(MachineStatus.Idle);
+        Down(Keys.LControlKey);
+        Down(Keys.LMenu);
+        Down(Keys.D7);
+        Assert.True(WaitUntil(() => EdgeBoxRuns(7)));
+        _server.EdgeBox.Handle("GET", "/-wvedge-/mco/stop", string.Empty);
+
+        // Auto-repeat of the held digit.
+        Down(Keys.D7);
+        Assert.True(HoldsFor(EdgeBoxIdle));
+
+        Up(Keys.D7);
+        Down(Keys.D7);
+        Assert.True(WaitUntil(() => EdgeBoxRuns(7)));
+    }
+
+    /// <summary>
+    /// Tells the middleware whether the program's window is the active one.
+    /// </summary>
+    private sealed class TestWindowProcess : IWindowProcess
+    {
+        public bool IsActive { get; set; } = true;
+
+        public bool IsAppActive() => IsActive;
+    }
+}
