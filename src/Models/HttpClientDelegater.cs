@@ -71,7 +71,9 @@ public class HttpClientDelegater : IDelegateHttpClient
     public TimeSpan Timeout
     {
         get => this._clientEntity.Timeout;
-        set => this._clientEntity.Timeout = value;
+        // The client is shared by every delegater with the same key, and one that has sent a
+        // request refuses any change, so the value it already has is not set again.
+        set { if (this._clientEntity.Timeout != value) this._clientEntity.Timeout = value; }
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
-// Loads the test stand-ins of WindowsBase, PresentationFramework and System.Windows.Forms (stubs/)
-// from beside the tests, so that the middlewares, which touch Point, Size, Application.Current and
-// the key types, run here. The runtime's own WindowsBase is an older facade, so the stand-ins go
+// Loads the test stand-ins of WindowsBase, PresentationCore, PresentationFramework and
+// System.Windows.Forms (stubs/) from beside the tests, so that the middlewares, which touch Point,
+// Size, BitmapImage, Application.Current and the key types, run here. The runtime's own WindowsBase is an older facade, so the stand-ins go
 // into a context of their own.
 using System.IO;
 using System.Reflection;
@@ -16,7 +16,7 @@ public static class WpfStandInLoader
     {
         var wpf = new AssemblyLoadContext("wpf");
         AssemblyLoadContext.Default.Resolving += (context, name) =>
-            name.Name is "WindowsBase" or "PresentationFramework" or "System.Windows.Forms"
+            name.Name is "WindowsBase" or "PresentationCore" or "PresentationFramework" or "System.Windows.Forms"
                 ? wpf.LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "wpf", name.Name + ".dll"))
                 : null;
         StartApplication();
@@ -27,5 +27,5 @@ public static class WpfStandInLoader
     /// its own, so that it is compiled once the stand-ins can be found.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private static void StartApplication() => _ = new System.Windows.Application();
+    private static void StartApplication() => _ = new TestApplication();
 }
