@@ -49,7 +49,7 @@ public class FileJobTests : IDisposable
     [Fact]
     public void J1_Startup_LoadsTheFourSettingsFiles()
     {
-        FileIO.Instance.SaveSystemInformationToJson(new SystemInformation { ConnectionSetting = Connection("10.1.2.3", 50090) });
+        FileIO.Instance.SaveSystemInformationToJson(new SystemInformation { ConnectionSetting = Connection("127.0.0.3", 50090) });
         FileIO.Instance.SaveDeviceSettingToJson(new DeviceSetting { Cameras = [new Camera { Id = 2 }] }, true);
         FileIO.Instance.SaveRoleSettingToJson(new RoleSetting { RoleSets = [new RoleSet { Id = 3, Name = "Show" }] });
         FileIO.Instance.SaveStageAndNoTrackAreaSettingToJson(new StageAndNoTrackAreaSetting { Stage = new Stage { Width = 777 } });
@@ -57,7 +57,7 @@ public class FileJobTests : IDisposable
         Dispatch(new MainWindowLoadedAction());
 
         var state = State;
-        Assert.Equal("10.1.2.3", state.ApplicationState.SystemConnection.Address?.V4);
+        Assert.Equal("127.0.0.3", state.ApplicationState.SystemConnection.Address?.V4);
         Assert.Equal(50090, state.ApplicationState.SystemConnection.PortNo);
         Assert.Equal(2, Assert.Single(state.DeviceState.Cameras).Id);
         Assert.Equal("Show", Assert.Single(state.McoState.RoleSets).Name);
@@ -95,7 +95,7 @@ public class FileJobTests : IDisposable
     public void J22_J23_ExportChosenSectionsThenImportThem()
     {
         var exportPath = Path.Combine(TestSettingsFolder.Root, "export-" + Guid.NewGuid() + ".json");
-        Dispatch(new SystemConnectionSettingsApplyBuutonClickedAction { Value = Connection("10.9.9.9", 50080) });
+        Dispatch(new SystemConnectionSettingsApplyBuutonClickedAction { Value = Connection("127.0.0.9", 50080) });
         SaveRoleSet("Exported");
 
         Dispatch(new ExportButtonClickedAction { FilePath = exportPath, DoesSaveRoleSetting = true });
@@ -112,7 +112,7 @@ public class FileJobTests : IDisposable
 
         Assert.Equal("Exported", Assert.Single(State.McoState.RoleSets).Name);
         Assert.Equal("Exported", Assert.Single(FileIO.Instance.LoadRoleSettingFromJson().RoleSets).Name);
-        Assert.Equal("10.9.9.9", State.ApplicationState.SystemConnection.Address?.V4);
+        Assert.Equal("127.0.0.9", State.ApplicationState.SystemConnection.Address?.V4);
     }
 
     [Fact]
@@ -135,12 +135,12 @@ public class FileJobTests : IDisposable
     [Fact]
     public void J28_Close_SavesTheSettingsFiles()
     {
-        Dispatch(new SystemConnectionSettingsApplyBuutonClickedAction { Value = Connection("10.4.4.4", 50080) });
+        Dispatch(new SystemConnectionSettingsApplyBuutonClickedAction { Value = Connection("127.0.0.4", 50080) });
         SaveRoleSet("AtClose");
 
         Dispatch(new MainWindowClosingAction());
 
-        Assert.Equal("10.4.4.4", FileIO.Instance.LoadSystemInformationFromJson().ConnectionSetting?.Address?.V4);
+        Assert.Equal("127.0.0.4", FileIO.Instance.LoadSystemInformationFromJson().ConnectionSetting?.Address?.V4);
         Assert.Equal("AtClose", Assert.Single(FileIO.Instance.LoadRoleSettingFromJson().RoleSets).Name);
         Assert.True(File.Exists(SettingsFile("DeviceInfo.json")));
         Assert.True(File.Exists(SettingsFile("StageAndNoTrackAreaInfo.json")));
