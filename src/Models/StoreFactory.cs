@@ -26,7 +26,7 @@ namespace RoleSettingApp.Models
         /// <summary>
         /// Builds the program's store. From the outermost in: log, keyboard, browser link, files,
         /// EdgeBox reads, EdgeBox writes, device cameras, camera connections, camera commands,
-        /// camera information, connection checks, video, and the closing log.
+        /// video, camera information, connection checks, and the closing log.
         /// </summary>
         public static IStore<State> Create(
             IContainerRegistry containerRegistry,
@@ -41,9 +41,9 @@ namespace RoleSettingApp.Models
             var camera = new CameraMiddleware(cameraProtocolFactory);
             return Create(
                 LogMiddleware.AfterMiddlewareLogMiddleware,
-                new VideoMiddleware(cameraProtocolFactory).FetchImage,
                 new ConnectionConfirmationMiddleware(cameraProtocolFactory).ConfirmConnection,
                 new InformationMiddleware(cameraProtocolFactory).FetchInformation,
+                new VideoMiddleware(cameraProtocolFactory).FetchImage,
                 camera.ExecuteCommand,
                 camera.ManageConnect,
                 new DeviceMiddleware(edgeBoxProtocolFactory).SendDevice,

@@ -96,7 +96,7 @@ public class EdgeBoxCalibrationTests : IDisposable
             new UpdateIsMeasuringAction { IsMeasuring = true },
             new ExecuteCalibrationAction { Distance = calibration.BaselineDistance, FloorMarkerId = calibration.FloorMarkerId, FlipMode = FlipMode.Invert });
 
-        _h.Expect(s => s.CalibrationSettingState.Calibration.CalibrationResult?.Status == CalibrationStatus.Success, "the calibration run succeeds");
+        _h.Expect(s => s.CalibrationSettingState.Calibration.CalibrationResult is { Status: CalibrationStatus.Success, LastCompletedTime: not null }, "the calibration run succeeds");
         Assert.Equal("INVERT", (string)_h.EdgeBox("mco/calibration")["flipMode"]!);
     }
 }

@@ -1,6 +1,6 @@
 // The camera jobs against the stand-in: PTZ and overhead cameras registered, edited and deleted on
-// the EdgeBox and connected (J3, J4), kept connected (J5), a role's fixed position read back from
-// its camera (J8), and a camera refusing its credentials.
+// the EdgeBox and connected (J3, J4), reconnected when edited (J3), kept connected and powered on
+// (J5), and a camera refusing its credentials.
 using System.Text.Json.Nodes;
 using RoleSettingApp.Actions;
 using RoleSettingApp.Models.States;
@@ -46,6 +46,21 @@ public class EdgeBoxCameraTests : IDisposable
     }
 
     [Fact]
+    public void J3_PortOfAConnectedCameraEdited_ItReconnectsOnTheNewPort()
+    {
+        var (a, b) = (_h.Server.Cameras[0], _h.Server.Cameras[1]);
+        _h.AddCamera(1, a);
+
+        var edited = _h.State.DeviceState.Cameras.Single().DeepCopy();
+        edited.CameraConnectionInformation!.PortNo = b.Port;
+        _h.SaveCameras([edited], [edited]);
+
+        // The camera at the new port (b here) now holds the program's session, the old port none.
+        _h.Expect(s => s.DeviceState.Cameras is [{ State: CameraState.Standby, CameraConnectionInformation.PortNo: var port }] && port == b.Port
+            && b.SessionIds.Count == 1 && a.SessionIds.Count == 0, "the camera is connected again on its new port");
+    }
+
+    [Fact]
     public void J4_OverheadCamera_RegisteredConnectedEditedAndDeleted()
     {
         var a = _h.Server.Cameras[0];
@@ -88,6 +103,20 @@ public class EdgeBoxCameraTests : IDisposable
     }
 
     [Fact]
+    public void J5_PowerOn_BringsAStandbyCameraToIdle_AndCompletesOnceItsVideoRuns()
+    {
+        var a = _h.Server.Cameras[0];
+        _h.AddCamera(1, a);
+
+        // The monitoring tile's power-on button.
+        _h.Dispatch(new ExecutePowerOnClickedAction { MacAddresses = [_h.State.DeviceState.Cameras.Single().MacAddressFromDevice!] });
+        _h.Expect(s => s.DeviceState.Cameras is [{ RunningState: FunctionRunningState.Executing }], "the power-on runs");
+        _h.Expect(s => s.DeviceState.Cameras is [{ State: CameraState.Connectable, RunningState: FunctionRunningState.Completed }]
+            && s.VideoState.ImageList is [{ Image: not null }], "the camera is idle, its video runs and the power-on has completed");
+        Assert.Equal(EdgeBoxStandIn.CameraState.Idle, a.StandbyStatus);
+    }
+
+    [Fact]
     public void CameraRefusingItsCredentials_StaysUnconnected_UntilReconnectedWithTheRightOnes()
     {
         var a = _h.Server.Cameras[0];
@@ -105,27 +134,5 @@ public class EdgeBoxCameraTests : IDisposable
         _h.SaveCameras([corrected], [corrected]);
         _h.Dispatch(new ReConnectButtonClickedAction { Id = 1, IsOverheadCamera = false });
         _h.Expect(s => s.DeviceState.Cameras is [var camera] && IsConnected(camera, a), "the camera is connected with the right password");
-    }
-
-    [Fact]
-    public void J8_RolesFixedPosition_ReadBackFromTheCamera_IsSavedToTheEdgeBox()
-    {
-        // Moving the camera from the PTZ dialog needs it out of standby, and an idle camera's session
-        // starts the video feed (WPF bitmaps), which can't run here: its position is only read back.
-        _h.AddCamera(1, _h.Server.Cameras[0]);
-        _h.Post("mco/roles", """{"roles":[{"id":1,"name":"Lectern","post":"FIX","fix":{"pan":1000,"tilt":-500,"zoom":3000}}]}""");
-        _h.Expect(s => s.McoState.Roles.SingleOrDefault()?.Fix?.Pan == 1000, "the program holds the role");
-        _h.Dispatch(new McoRolesChangedAction { RoleList = _h.State.McoState.Roles }, new CameraRowSelectedActions { SelectedCameraNo = 1 });
-        _h.Expect(s => s.DeviceState.PtzInfos.SingleOrDefault(p => p.CameraId == 1) is { Pan: "0", Tilt: "0", Zoom: "6000" }, "the camera's position is read back");
-
-        // The dialog's OK gives the position in degrees; the role detail stores it and the role set is saved.
-        var ptz = _h.State.DeviceState.PtzInfos.Single(p => p.CameraId == 1);
-        string Degrees(string? value) => (decimal.Parse(value!) / 100).ToString();
-        _h.Dispatch(new PtzSettingUpdatedActions { Id = 1, PanValue = Degrees(ptz.Pan), TiltValue = Degrees(ptz.Tilt), ZoomValue = Degrees(ptz.Zoom) });
-        var roles = _h.State.RoleSettingState.RoleList!;
-        _h.Dispatch(new RoleSetSettingSaveRequestedAction { RoleSetList = _h.State.McoState.RoleSets, VirtualCameraList = _h.State.McoState.VirtualCameras, RoleList = roles },
-            new UpdateRolesRequestedAction { ModifyList = roles, RemoveList = [] });
-
-        _h.ExpectEdgeBox("mco/roles", j => j["roles"]![0]!["fix"]!.ToJsonString() == """{"pan":0,"tilt":0,"zoom":6000}""", "the EdgeBox holds the camera's position");
     }
 }

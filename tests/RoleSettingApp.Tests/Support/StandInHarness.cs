@@ -20,8 +20,7 @@ public sealed class StandInHarness : IDisposable
     private const int TimeoutMs = 10000;
     private static int _cameraCount;
 
-    /// <param name="cameras">Camera stand-ins to start, in standby: an idle camera's session starts
-    /// the video feed, whose frames are WPF bitmaps, which can't be made here.</param>
+    /// <param name="cameras">Camera stand-ins to start, in standby.</param>
     public StandInHarness(int cameras = 0)
     {
         if (Directory.Exists(TestSettingsFolder.SettingsDirectory))
@@ -119,16 +118,20 @@ public sealed class StandInHarness : IDisposable
         new AfterDeviceCameraSettingSaveButtonClickedAction(),
         new UpdateDeviceCameraRequestedAction { ModifyList = modify ?? [], RemoveList = remove ?? [] });
 
-    /// <summary>Whether the program holds the camera connected to the stand-in (in standby).</summary>
-    public static bool IsConnected(Camera? camera, CameraStandIn standIn) =>
-        camera?.State == Models.States.CameraState.Standby && camera.MacAddressFromDevice == standIn.MacAddress;
+    /// <summary>Whether the program holds the camera connected to the stand-in, idle or in standby as it is.</summary>
+    public static bool IsConnected(Camera? camera, CameraStandIn standIn) => camera?.MacAddressFromDevice == standIn.MacAddress
+        && camera.State == (standIn.StandbyStatus == CameraStandIn.Idle ? Models.States.CameraState.Connectable : Models.States.CameraState.Standby);
 
-    /// <summary>Registers a PTZ camera as J3 does and waits until it is connected.</summary>
+    /// <summary>
+    /// Registers a PTZ camera as J3 does and waits until it is connected and its session open: its
+    /// position has been read from it.
+    /// </summary>
     public Camera AddCamera(int id, CameraStandIn standIn)
     {
         var camera = Camera(id, standIn);
         SaveCameras([.. State.DeviceState.Cameras, camera], [camera]);
-        Expect(s => IsConnected(s.DeviceState.Cameras.SingleOrDefault(c => c.Id == id), standIn), $"camera {id} is connected");
+        Expect(s => IsConnected(s.DeviceState.Cameras.SingleOrDefault(c => c.Id == id), standIn) && s.DeviceState.PtzInfos.Any(p => p.CameraId == id),
+            $"camera {id} is connected");
         return camera;
     }
 
