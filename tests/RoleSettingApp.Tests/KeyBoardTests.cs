@@ -5,10 +5,8 @@
 using System.Reflection;
 using System.Text.Json.Nodes;
 using System.Windows.Forms;
-using EdgeBoxStandIn;
 using Redux;
 using RoleSettingApp.Actions;
-using RoleSettingApp.Models;
 using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Tests.Support;
@@ -23,31 +21,26 @@ public class KeyBoardTests : IDisposable
     /// </summary>
     private const int _quietMs = 1000;
 
-    private readonly UiContext _ui = new();
-    private readonly StandInServer _server = new(StandInServer.GetFreePort(), []);
+    private readonly StandInHarness _h;
     private readonly TestWindowProcess _window = new();
     private readonly HashSet<Keys> _held = [];
     private readonly object _hook;
-    private readonly IStore<State> _store;
 
     public KeyBoardTests()
     {
-        _server.Start();
-        var roleSets = new JsonArray(Enumerable.Range(1, 20).Select(id => (JsonNode)new JsonObject { ["id"] = id }).ToArray());
-        _server.EdgeBox.Handle("POST", "/-wvedge-/mco/role-sets", new JsonObject { ["roleSets"] = roleSets }.ToJsonString());
-
         KeyBoardMiddleware.Instance.SetWindowProcess(_window);
         _hook = typeof(KeyBoardMiddleware).GetField("_globalHook", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(KeyBoardMiddleware.Instance)!;
-        _store = _ui.Invoke(() => StoreFactory.Create(
-            null!, FileIO.Instance, new RecordingDialogService(), ExecuteProcess.Instance,
-            EdgeBoxProtocolFactory.Instance, CameraProtocolFactory.Instance, KeyBoardMiddleware.Instance.GetKey));
+        _h = new StandInHarness(keyBoard: KeyBoardMiddleware.Instance.GetKey);
+        var roleSets = new JsonArray(Enumerable.Range(1, 20).Select(id => (JsonNode)new JsonObject { ["id"] = id }).ToArray());
+        _h.Post("mco/role-sets", new JsonObject { ["roleSets"] = roleSets }.ToJsonString());
 
-        Dispatch(new SystemConnectionSettingsApplyBuutonClickedAction
-        {
-            Value = new SystemConnection { Address = new IpAddress { V4 = "127.0.0.1" }, PortNo = _server.EdgeBoxPort },
-        });
-        Dispatch(new AfterSystemConnectionSettingsApplyBuutonClickedAction());
-        Dispatch(new MenuTabSelectChangedAction { SelectedTab = MenuTab.MonitoringSetting });
+        _h.Dispatch(
+            new SystemConnectionSettingsApplyBuutonClickedAction
+            {
+                Value = new SystemConnection { Address = new IpAddress { V4 = "127.0.0.1" }, PortNo = _h.Server.EdgeBoxPort },
+            },
+            new AfterSystemConnectionSettingsApplyBuutonClickedAction(),
+            new MenuTabSelectChangedAction { SelectedTab = MenuTab.MonitoringSetting });
     }
 
     public void Dispose()
@@ -56,15 +49,14 @@ public class KeyBoardTests : IDisposable
         {
             Up(key);
         }
-        _ui.Dispose();
-        _server.Dispose();
+        _h.Dispose();
     }
 
-    private void Dispatch(IAction action) => _ui.Dispatch(_store, action);
+    private State State => _h.State;
 
-    private State State => _ui.Invoke(_store.GetState);
+    private void Dispatch(IAction action) => _h.Dispatch(action);
 
-    private string TallyLock => JsonNode.Parse(_server.EdgeBox.Read("mco/settings"))!["tallyLock"]!.GetValue<string>();
+    private string TallyLock => _h.EdgeBox("mco/settings")["tallyLock"]!.GetValue<string>();
 
     /// <summary>
     /// What the status loop posts each second.
@@ -80,7 +72,7 @@ public class KeyBoardTests : IDisposable
     {
         var handler = (KeyEventHandler?)_hook.GetType().GetField(eventName, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(_hook);
         var e = new KeyEventArgs(key);
-        _ui.Invoke(() => handler!(_hook, e));
+        _h.Ui.Invoke(() => handler!(_hook, e));
         return e.Handled;
     }
 
@@ -114,36 +106,22 @@ public class KeyBoardTests : IDisposable
         return handled;
     }
 
-    private static bool WaitUntil(Func<bool> condition, int timeoutMs = 10000)
-    {
-        var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-        while (DateTime.UtcNow < deadline)
-        {
-            if (condition())
-            {
-                return true;
-            }
-            Thread.Sleep(50);
-        }
-        return false;
-    }
-
     /// <summary>
     /// Whether the condition still holds throughout the quiet time.
     /// </summary>
-    private static bool HoldsFor(Func<bool> condition) => !WaitUntil(() => !condition(), _quietMs);
+    private static bool HoldsFor(Func<bool> condition) => !UiContext.WaitUntil(() => !condition(), _quietMs);
 
-    private bool EdgeBoxRuns(int roleSetId) => _server.EdgeBox.Status == "RUNNING" && _server.EdgeBox.ActiveRoleSetId == roleSetId;
+    private bool EdgeBoxRuns(int roleSetId) => _h.Server.EdgeBox.Status == "RUNNING" && _h.Server.EdgeBox.ActiveRoleSetId == roleSetId;
 
-    private bool EdgeBoxIdle() => _server.EdgeBox.Status == "IDLE";
+    private bool EdgeBoxIdle() => _h.Server.EdgeBox.Status == "IDLE";
 
     /// <summary>
     /// Starts the role set on the EdgeBox itself, as another operator would.
     /// </summary>
     private void RunOnEdgeBox(int roleSetId)
     {
-        _server.EdgeBox.Handle("POST", "/-wvedge-/mco/active-role-set", new JsonObject { ["id"] = roleSetId }.ToJsonString());
-        _server.EdgeBox.Handle("GET", "/-wvedge-/mco/start", string.Empty);
+        _h.Server.EdgeBox.Handle("POST", "/-wvedge-/mco/active-role-set", new JsonObject { ["id"] = roleSetId }.ToJsonString());
+        _h.Server.EdgeBox.Handle("GET", "/-wvedge-/mco/start", string.Empty);
     }
 
     [Fact]
@@ -154,14 +132,14 @@ public class KeyBoardTests : IDisposable
         Assert.True(Press(Keys.Right));
         Assert.Equal(2, State.ApplicationState.CurrentMonitoringMenuPage);
         Assert.True(Press(Keys.D3));
-        Assert.True(WaitUntil(() => EdgeBoxRuns(13)));
-        Assert.True(_ui.WaitFor(_store, s => s.McoState.StartResult.IsSuccess));
+        Assert.True(UiContext.WaitUntil(() => EdgeBoxRuns(13)));
+        _h.Expect(s => s.McoState.StartResult.IsSuccess, "the start succeeds");
 
         Status(MachineStatus.Running, 13);
         Press(Keys.T);
-        Assert.True(WaitUntil(() => TallyLock == "ON"));
+        Assert.True(UiContext.WaitUntil(() => TallyLock == "ON"));
         Press(Keys.Q);
-        Assert.True(WaitUntil(EdgeBoxIdle));
+        Assert.True(UiContext.WaitUntil(EdgeBoxIdle));
         Press(Keys.Left);
         Assert.Equal(1, State.ApplicationState.CurrentMonitoringMenuPage);
     }
@@ -178,21 +156,21 @@ public class KeyBoardTests : IDisposable
         Assert.True(HoldsFor(EdgeBoxIdle));
 
         Press(Keys.LControlKey, Keys.LMenu, Keys.D5);
-        Assert.True(WaitUntil(() => EdgeBoxRuns(5)));
+        Assert.True(UiContext.WaitUntil(() => EdgeBoxRuns(5)));
 
         // The settings loop reports the tally lock on, so Ctrl+Alt+T turns it off.
-        _server.EdgeBox.Handle("POST", "/-wvedge-/mco/settings", new JsonObject { ["tallyLock"] = "ON" }.ToJsonString());
+        _h.Post("mco/settings", new JsonObject { ["tallyLock"] = "ON" }.ToJsonString());
         Dispatch(new SettingInformationFetchedAction
         {
             McoSettings = new McoSettings { TallyLock = OnOff.On },
             CalibrationSetting = new CalibrationSettingState(),
         });
         Press(Keys.LControlKey, Keys.LMenu, Keys.T);
-        Assert.True(WaitUntil(() => TallyLock == "OFF"));
+        Assert.True(UiContext.WaitUntil(() => TallyLock == "OFF"));
 
         Status(MachineStatus.Running, 5);
         Press(Keys.LControlKey, Keys.LMenu, Keys.Q);
-        Assert.True(WaitUntil(EdgeBoxIdle));
+        Assert.True(UiContext.WaitUntil(EdgeBoxIdle));
     }
 
     [Fact]
@@ -219,7 +197,7 @@ public class KeyBoardTests : IDisposable
 
         Status(MachineStatus.Running, 1);
         Press(Keys.Q);
-        Assert.True(WaitUntil(EdgeBoxIdle));
+        Assert.True(UiContext.WaitUntil(EdgeBoxIdle));
     }
 
     [Fact]
@@ -229,7 +207,7 @@ public class KeyBoardTests : IDisposable
 
         Press(Keys.LControlKey, Keys.LMenu, Keys.LWin, Keys.NumPad0);
 
-        Assert.True(WaitUntil(() => EdgeBoxRuns(20)));
+        Assert.True(UiContext.WaitUntil(() => EdgeBoxRuns(20)));
     }
 
     [Fact]
@@ -239,8 +217,8 @@ public class KeyBoardTests : IDisposable
         Down(Keys.LControlKey);
         Down(Keys.LMenu);
         Down(Keys.D7);
-        Assert.True(WaitUntil(() => EdgeBoxRuns(7)));
-        _server.EdgeBox.Handle("GET", "/-wvedge-/mco/stop", string.Empty);
+        Assert.True(UiContext.WaitUntil(() => EdgeBoxRuns(7)));
+        _h.Server.EdgeBox.Handle("GET", "/-wvedge-/mco/stop", string.Empty);
 
         // Auto-repeat of the held digit.
         Down(Keys.D7);
@@ -248,7 +226,7 @@ public class KeyBoardTests : IDisposable
 
         Up(Keys.D7);
         Down(Keys.D7);
-        Assert.True(WaitUntil(() => EdgeBoxRuns(7)));
+        Assert.True(UiContext.WaitUntil(() => EdgeBoxRuns(7)));
     }
 
     /// <summary>

@@ -21,7 +21,9 @@ public sealed class StandInHarness : IDisposable
     private static int _cameraCount;
 
     /// <param name="cameras">Camera stand-ins to start, in standby.</param>
-    public StandInHarness(int cameras = 0)
+    /// <param name="keyBoard">The keyboard middleware; by default one that passes every action on,
+    /// since the program's installs a Windows hook.</param>
+    public StandInHarness(int cameras = 0, Middleware<State>? keyBoard = null)
     {
         if (Directory.Exists(TestSettingsFolder.SettingsDirectory))
         {
@@ -31,7 +33,7 @@ public sealed class StandInHarness : IDisposable
             StandInServer.GetFreePort(), User, Password, $"02:00:00:00:00:{Interlocked.Increment(ref _cameraCount):X2}", isStandby: true)));
         Server.Start();
         Store = Ui.Invoke(() => StoreFactory.Create(null!, FileIO.Instance, Dialogs, ExecuteProcess.Instance,
-            EdgeBoxProtocolFactory.Instance, CameraProtocolFactory.Instance, store => next => next));
+            EdgeBoxProtocolFactory.Instance, CameraProtocolFactory.Instance, keyBoard ?? (store => next => next)));
     }
 
     public UiContext Ui { get; } = new();
@@ -64,15 +66,7 @@ public sealed class StandInHarness : IDisposable
     /// <summary>Puts into the EdgeBox what another client posted before.</summary>
     public void Post(string path, string json) => Assert.Equal(200, Server.EdgeBox.Handle("POST", "/-wvedge-/" + path, json).Status);
 
-    public static void Eventually(Func<bool> condition, string what)
-    {
-        var deadline = DateTime.UtcNow.AddMilliseconds(TimeoutMs);
-        while (!condition())
-        {
-            Assert.True(DateTime.UtcNow < deadline, what);
-            Thread.Sleep(50);
-        }
-    }
+    public static void Eventually(Func<bool> condition, string what) => Assert.True(UiContext.WaitUntil(condition, TimeoutMs), what);
 
     /// <summary>
     /// Starts the program and sets the EdgeBox address as the system connection settings do, then

@@ -64,12 +64,18 @@ public sealed class UiContext : SynchronizationContext, IDisposable
     /// <summary>
     /// Waits until the condition holds on the store's state, reading it on the context's thread.
     /// </summary>
-    public bool WaitFor(IStore<State> store, Func<State, bool> condition, int timeoutMs = 10000)
+    public bool WaitFor(IStore<State> store, Func<State, bool> condition, int timeoutMs = 10000) =>
+        WaitUntil(() => Invoke(() => condition(store.GetState())), timeoutMs);
+
+    /// <summary>
+    /// Polls the condition until it holds or the time runs out; returns whether it held.
+    /// </summary>
+    public static bool WaitUntil(Func<bool> condition, int timeoutMs = 10000)
     {
         var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
         while (DateTime.UtcNow < deadline)
         {
-            if (Invoke(() => condition(store.GetState())))
+            if (condition())
             {
                 return true;
             }
