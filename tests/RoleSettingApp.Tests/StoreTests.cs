@@ -4,6 +4,8 @@ using RoleSettingApp.Actions;
 using RoleSettingApp.Common;
 using RoleSettingApp.Models;
 using RoleSettingApp.Models.States;
+using RoleSettingApp.Tests.Support;
+using RoleSettingApp.ViewModels;
 using Xunit;
 
 namespace RoleSettingApp.Tests;
@@ -15,33 +17,30 @@ public class StoreTests
     private static RoleSet RoleSet(int id, string name) => new() { Id = id, Name = name };
 
     [Fact]
-    public void J7_RoleSetEditAndApply_SavesListsAndClearsDirtyFlags()
+    public void J7_RoleSetsFromTheStartState_AreEditedAndSavedWithTheirLists()
     {
         var store = NewStore();
-        store.Dispatch(new McoRoleSetsChangedAction { RoleSetList = [RoleSet(1, "A")] });
-        store.Dispatch(new McoVirtualCamerasChangedAction { VirtualCameraList = [new VirtualCamera { Id = 1, CameraName = "VC1" }] });
-        store.Dispatch(new RoleSetSettingEditingStateChangedAction { Value = EditState.Editing });
-        store.Dispatch(new SettingEditingChangedAction { IsEditing = true });
-        Assert.False(store.GetState().RoleSetSettingState.IsDirty);
-        Assert.False(store.GetState().VirtualCameraSettingState.IsDirty);
-
-        store.Dispatch(new RoleSetNameChangedAction { RoleSetId = 1, RoleSetName = "Stage" });
-        store.Dispatch(new VirtualCameraDetailCameraNameChangedAction { Id = 2, CameraName = "VC2" });
-        var state = store.GetState();
-        Assert.True(state.ApplicationState.IsSettingEditing);
-        Assert.True(state.RoleSetSettingState.IsDirty);
-        Assert.True(state.VirtualCameraSettingState.IsDirty);
-        Assert.Equal((2, "VC2"), state.VirtualCameraSettingState.ChangedCameraName);
-
-        store.Dispatch(new RoleSetSettingSaveRequestedAction
+        var roleSets = new RoleSetSettingViewModel(store, new RecordingDialogService());
+        store.Dispatch(new RoleSettingLoadFinishedAction
         {
-            RoleSetList = state.RoleSetSettingState.RoleSetList,
-            VirtualCameraList = state.VirtualCameraSettingState.VirtualCameraList!,
-            RoleList = state.RoleSettingState.RoleList,
+            RoleSetList = [RoleSet(1, "A")],
+            VirtualCameraList = [new VirtualCamera { Id = 1, CameraName = "VC1" }],
+            RoleList = [new Role { Id = 1, Name = "Stage" }],
         });
+        Assert.NotNull(store.GetState().RoleSettingState.RoleList);
+
+        roleSets.OnEditModeChanged.Execute(true);
+        Assert.False(store.GetState().RoleSetSettingState.IsDirty);
+        store.Dispatch(new RoleSetNameChangedAction { RoleSetId = 1, RoleSetName = "Concert" });
+        store.Dispatch(new VirtualCameraDetailCameraNameChangedAction { Id = 2, CameraName = "VC2" });
+        Assert.True(store.GetState().VirtualCameraSettingState.IsDirty);
+        roleSets.OnEditModeChanged.Execute(false);
+
         var saved = store.GetState().McoState;
-        Assert.Equal("Stage", Assert.Single(saved.RoleSets).Name);
+        Assert.Equal("Concert", Assert.Single(saved.RoleSets).Name);
         Assert.Equal(["VC1", "VC2"], saved.VirtualCameras.Select(vc => vc.CameraName));
+        Assert.Equal("Stage", Assert.Single(saved.Roles).Name);
+        Assert.Equal(EditState.Unedit, store.GetState().RoleSetSettingState.EditState);
     }
 
     [Fact]
@@ -61,11 +60,30 @@ public class StoreTests
     }
 
     [Fact]
-    public void J27_MenuTabSwitch_SelectsTab()
+    public void J27_EveryTabFromTheStartState_IsSelectedWithTheRoleScreensOpen()
     {
         var store = NewStore();
-        store.Dispatch(new MenuTabSelectChangedAction { SelectedTab = MenuTab.Calibration });
-        Assert.Equal(MenuTab.Calibration, store.GetState().ApplicationState.MenuTabSelected);
+        var dialogs = new RecordingDialogService();
+        _ = new RoleSetSettingViewModel(store, dialogs);
+        _ = new RoleDetailFollowerTargetSizeRangeViewModel(store);
+        var menu = new MenuViewModel(store, dialogs);
+        store.Dispatch(new RoleSettingLoadFinishedAction { RoleSetList = [RoleSet(1, "A")] });
+
+        foreach (var (tab, click) in new[]
+        {
+            (MenuTab.MonitoringSetting, menu.OnMonitoringSettingTabClicked),
+            (MenuTab.DeviceSetting, menu.OnDeviceSettingTabClicked),
+            (MenuTab.SystemSetting, menu.OnSystemSettingTabClicked),
+            (MenuTab.Calibration, menu.OnCalibrationTabClicked),
+            (MenuTab.RoleSetting, menu.OnRoleSettingTabClicked),
+            (MenuTab.MonitoringSetting, menu.OnMonitoringSettingTabClicked),
+        })
+        {
+            click.Execute();
+            Assert.Equal(tab, store.GetState().ApplicationState.MenuTabSelected);
+        }
+        Assert.Equal("A", Assert.Single(store.GetState().RoleSetSettingState.RoleSetList!).Name);
+        Assert.Empty(dialogs.Shown);
     }
 
     [Fact]

@@ -13,7 +13,7 @@ public class RoleSetSettingState
     public List<RoleSet>? RoleSetList { get; set; }
     public List<RoleSet>? EditingStartSetting { get; set; }
     
-    public EditState EditState { get; set; }
+    public EditState EditState { get; set; } = EditState.Unedit;
     public int ApplyRequest { get; set; } = 0;
     public bool IsDirty
     {
