@@ -1,8 +1,10 @@
 // The camera jobs against the stand-in: PTZ and overhead cameras registered, edited and deleted on
 // the EdgeBox and connected (J3, J4), reconnected when edited (J3), kept connected and powered on
-// (J5), and a camera refusing its credentials.
+// (J5), left as they were by an export (J22), and a camera refusing its credentials.
+using System.IO;
 using System.Text.Json.Nodes;
 using RoleSettingApp.Actions;
+using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Tests.Support;
 using Xunit;
@@ -87,6 +89,24 @@ public class EdgeBoxCameraTests : IDisposable
             new UpdateOverheadCamerasRequestedAction { ModifyList = [], RemoveList = [1] });
         _h.ExpectEdgeBox("mco/overhead-cameras", j => Ids(j).Length == 0, "the EdgeBox has forgotten it");
         _h.Expect(s => s.DeviceState.OverheadCameras.Count == 0, "so has the program");
+    }
+
+    [Fact]
+    public void J22_ExportWithoutPositions_LeavesTheProgramsCamerasAsTheyWere()
+    {
+        var a = _h.Server.Cameras[0];
+        var camera = _h.Camera(1, a);
+        camera.Position = new Position { X = 100, Y = 200, Z = 300 };
+        _h.SaveCameras([camera], [camera]);
+        _h.Expect(s => s.DeviceState.Cameras is [{ CameraConnectionInformation.ConnectionState: CameraConnectionState.Connected } c] && IsConnected(c, a),
+            "camera 1 is connected");
+
+        var exportPath = Path.Combine(TestSettingsFolder.Root, "export-" + Guid.NewGuid() + ".json");
+        _h.Dispatch(new ExportButtonClickedAction { FilePath = exportPath, DoesSaveDeviceSetting = true });
+
+        Assert.Null(Assert.Single(FileIO.Instance.LoadImportFileFromJson(exportPath).DeviceSetting.Cameras).Position);
+        Assert.True(_h.State.DeviceState.Cameras is [{ Position.X: 100, CameraConnectionInformation.ConnectionState: CameraConnectionState.Connected }],
+            "the program's camera keeps its position and connection");
     }
 
     [Fact]

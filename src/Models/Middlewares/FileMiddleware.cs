@@ -1180,17 +1180,14 @@ public class FileMiddleware
         var device = new DeviceSetting();
         if (action.DoesSaveDeviceSetting)
         {
-            device.Cameras = store.GetState().DeviceState.Cameras;
+            device.Cameras = store.GetState().DeviceState.Cameras?.Select(c => c.DeepCopy()).ToList();
             device.McoCameras = store.GetState().McoState.Cameras;
-            device.OverheadCameras = store.GetState().DeviceState.OverheadCameras;
-            // Calibration is included only when it is exported, and then its CalibrationResult is
-            // set to null before writing. The Calibration and camera objects are the ones returned
-            // by GetState, and the resets below are applied to them directly.
-            device.Calibration = action.DoesExportCalibrationSetting ? store.GetState().CalibrationSettingState.Calibration : null;
-            if (device.Calibration != null)
-            {
-                device.Calibration.CalibrationResult = null;
-            }
+            device.OverheadCameras = store.GetState().DeviceState.OverheadCameras?.Select(c => c.DeepCopy()).ToList();
+            // Calibration is included only when it is exported, and then without its
+            // CalibrationResult. The cameras and the calibration are copies, so the resets below
+            // leave the state as it was.
+            var calibration = action.DoesExportCalibrationSetting ? store.GetState().CalibrationSettingState.Calibration : null;
+            device.Calibration = calibration == null ? null : new Calibration { BaselineDistance = calibration.BaselineDistance, Markers = calibration.Markers, Cameras = calibration.Cameras, OverheadCameras = calibration.OverheadCameras, FloorMarkerId = calibration.FloorMarkerId, FlipMode = calibration.FlipMode };
             // Connection states are reset to None. Without calibration export, Position and
             // Orientation are set to null; the overhead loop repeats the same rules.
             if (device.Cameras != null)
