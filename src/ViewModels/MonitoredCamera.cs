@@ -613,11 +613,11 @@ public class MonitoredCamera : MonitoringRoleSettings, IDisposable {
   /// ヘッドドット上下を増加。
   /// </summary>
   private void IncrementHeadVerticalOffset() {
-    // The offset stays within -15..15. The prefix increment also updates the inherited property
-    // before dispatch, and a value that is not a defined HeadVerticalOffset is sent as 15, e.g. 14
-    // becomes 15.
+    // The offset stays within -15..15 and moves one HeadVerticalOffset step of 5. The compound
+    // assignment also updates the inherited property before dispatch, and a value that is not a
+    // defined HeadVerticalOffset is sent as 15.
     if (_roleInfo.Follower is not null && FollowHeadVerticalOffset < 15) {
-      var inc = (HeadVerticalOffset)(Enum.IsDefined(typeof(HeadVerticalOffset), ++FollowHeadVerticalOffset) ? FollowHeadVerticalOffset : 15);
+      var inc = (HeadVerticalOffset)(Enum.IsDefined(typeof(HeadVerticalOffset), FollowHeadVerticalOffset += 5) ? FollowHeadVerticalOffset : 15);
       _store.Dispatch(new RoleDetailFollowHeadVerticalOffsetChangedActions { Id = _roleInfo.Id, Value = inc });
     }
   }
@@ -628,7 +628,7 @@ public class MonitoredCamera : MonitoringRoleSettings, IDisposable {
   private void DecrementHeadVerticalOffset() {
     // Mirror of the increment: an undefined value after decrementing is sent as -15.
     if (_roleInfo.Follower is not null && FollowHeadVerticalOffset > -15) {
-      var dec = (HeadVerticalOffset)(Enum.IsDefined(typeof(HeadVerticalOffset), --FollowHeadVerticalOffset) ? FollowHeadVerticalOffset : -15);
+      var dec = (HeadVerticalOffset)(Enum.IsDefined(typeof(HeadVerticalOffset), FollowHeadVerticalOffset -= 5) ? FollowHeadVerticalOffset : -15);
       _store.Dispatch(new RoleDetailFollowHeadVerticalOffsetChangedActions { Id = _roleInfo.Id, Value = dec });
     }
   }

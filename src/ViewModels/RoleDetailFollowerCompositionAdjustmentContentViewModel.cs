@@ -338,15 +338,15 @@ namespace RoleSettingApp.ViewModels
 
         private void IncrementHeadVerticalOffset()
         {
-            // The property is pre-incremented before the enum check, so the local value moves
-            // ahead of the store. If the new value is a defined HeadVerticalOffset it is sent, and
-            // otherwise 15 is sent.
+            // The property moves one HeadVerticalOffset step of 5 before the enum check, so the
+            // local value moves ahead of the store. If the new value is a defined
+            // HeadVerticalOffset it is sent, and otherwise 15 is sent.
             if (FollowHeadVerticalOffset >= 15)
             {
                 return;
             }
-            //+1している理由：increment のボタンにFollowHeadVerticalOffsetで指定のtsを設定する
-            var clampValue = Enum.IsDefined(typeof(HeadVerticalOffset), ++FollowHeadVerticalOffset) ? FollowHeadVerticalOffset : 15;
+            //+5している理由：increment のボタンにFollowHeadVerticalOffsetで指定のtsを設定する
+            var clampValue = Enum.IsDefined(typeof(HeadVerticalOffset), FollowHeadVerticalOffset += 5) ? FollowHeadVerticalOffset : 15;
             var action = new RoleDetailFollowHeadVerticalOffsetChangedActions
             {
                 Id = CurrentRoleId,
@@ -363,8 +363,8 @@ namespace RoleSettingApp.ViewModels
             {
                 return;
             }
-            //-1している理由：decrementのボタンにFollowHeadVerticalOffsetで指定のtsから-1の値を設定する
-            var clampValue = Enum.IsDefined(typeof(HeadVerticalOffset), --FollowHeadVerticalOffset) ? FollowHeadVerticalOffset : -15;
+            //-5している理由：decrementのボタンにFollowHeadVerticalOffsetで指定のtsから-5の値を設定する
+            var clampValue = Enum.IsDefined(typeof(HeadVerticalOffset), FollowHeadVerticalOffset -= 5) ? FollowHeadVerticalOffset : -15;
             var activeAction = new RoleDetailFollowHeadVerticalOffsetChangedActions
             {
                 Id = CurrentRoleId,

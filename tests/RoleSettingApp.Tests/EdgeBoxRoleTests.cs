@@ -6,6 +6,7 @@ using RoleSettingApp.Actions;
 using RoleSettingApp.Common;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Tests.Support;
+using RoleSettingApp.ViewModels;
 using Xunit;
 
 namespace RoleSettingApp.Tests;
@@ -120,15 +121,18 @@ public class EdgeBoxRoleTests : IDisposable
     }
 
     [Fact]
-    public void J14_LiveTrim_IsSentOnlyFromTheMonitoringScreen()
+    public void J14_LiveTrim_IsSentOnlyFromTheMonitoringScreen_AStepOfFiveAPress()
     {
         _h.Post("mco/roles", FollowerRole);
-        _h.Expect(s => s.McoState.Roles.Count == 1, "the program holds the role");
-        // As the role set settings pass the EdgeBox's roles on while not editing.
-        _h.Dispatch(new McoRolesChangedAction { RoleList = _h.State.McoState.Roles });
+        _h.Post("mco/role-sets", """{"roleSets":[{"id":1,"name":"Talk","relationshipsDiagram":[{"virtualCameraId":1,"roleId":3}]}]}""");
+        _h.Ui.Invoke(() => new RoleSetSettingViewModel(_h.Store, _h.Dialogs));
+        _h.Expect(s => s.RoleSettingState.RoleList is [_] && s.McoState.RoleSets is [_], "the program holds the role set");
+        _h.Dispatch(new McoStartRequestedAction { ActiveRoleSet = new ActiveRoleSet { Id = 1 } });
+        _h.Expect(s => s.McoState.Status == MachineStatus.Running, "the role set runs");
+        var tile = _h.Ui.Invoke(() => new MonitoredCamera(_h.Store, null, null, null, 0, VideoStatus.Unset, "", _h.State.McoState.Roles[0], 1, false));
 
         // On the role settings screen the same change only edits the role.
-        _h.Dispatch(new RoleDetailFollowHeadVerticalOffsetChangedActions { Id = 3, Value = HeadVerticalOffset.Offset_Plus5 });
+        _h.Dispatch(new RoleDetailFollowHeadVerticalOffsetChangedActions { Id = 3, Value = HeadVerticalOffset.Offset_Plus10 });
         _h.Dispatch(
             new MenuTabSelectChangedAction { SelectedTab = MenuTab.MonitoringSetting },
             new RoleDetailFollowHeadHorizontalOffsetChangedActions { Id = 3, Value = -5 },
@@ -138,5 +142,10 @@ public class EdgeBoxRoleTests : IDisposable
         var follower = _h.EdgeBox("mco/roles")["roles"]![0]!["follower"]!;
         Assert.Equal((-5, 0), ((int)follower["headHorizontalOffset"]!, (int)follower["headVerticalOffset"]!));
         _h.Expect(s => s.McoState.Roles is [{ Follower: { HeadHorizontalOffset: -5, TargetSize: 6 } }], "the program reads it back");
+
+        // One press of the tile's Up button moves the offset one step, up or down as the frame moves.
+        _h.Ui.Invoke(tile.OnUpButtonClicked.Execute);
+        var up = tile.IsFrameMove ? 5 : -5;
+        _h.ExpectEdgeBox("mco/roles", j => (int)j["roles"]![0]!["follower"]!["headVerticalOffset"]! == up, "the EdgeBox takes one step");
     }
 }
