@@ -1,5 +1,6 @@
 // Stand-in for one PTZ camera (its "-wvhttp-01-" HTTP API, its admin page and its pixel converter), which can't be
-// had here: it keeps its credentials, sessions, pan/tilt/zoom, standby state and tally, and answers from them.
+// had here: it keeps its credentials, sessions, pan/tilt/zoom, standby state, tally and pose device, and answers from
+// them.
 using System.Globalization;
 using System.Net;
 using System.Text;
@@ -28,8 +29,6 @@ public sealed class CameraState
     private const int ImageWidth = 640;
     private const int ImageHeight = 360;
 
-    private static readonly string[] AllItems =
-        ["s.hardware.address", "f.standby", "c.1.pan", "c.1.tilt", "c.1.zoom", "f.tally", "f.tally.mode"];
     private static readonly byte[] BlankFrame = CreateBlankJpeg(ImageWidth, ImageHeight);
 
     private readonly object _lock = new();
@@ -80,6 +79,9 @@ public sealed class CameraState
     public bool IsAnswering => _isAnswering;
 
     public IReadOnlyList<string> SessionIds { get { lock (_lock) { return _sessions.Keys.ToList(); } } }
+
+    /// <summary>The pose device connected to the camera, if any, which the EdgeBox reports.</summary>
+    public PoseDevice? PoseDevice { get; set; }
 
     public void SetStandby(int status)
     {
@@ -183,7 +185,7 @@ public sealed class CameraState
                 await ReplyLinesAsync(response, string.Empty);
                 break;
             case InfoPath:
-                var items = query.TryGetValue("item", out var itemList) ? itemList.Split(',') : AllItems;
+                var items = query.TryGetValue("item", out var itemList) ? itemList.Split(',') : null;
                 if (isStream)
                 {
                     var interval = int.TryParse(query.GetValueOrDefault("interval"), out var ms) && ms > 0 ? ms : 100;
@@ -191,7 +193,7 @@ public sealed class CameraState
                 }
                 else
                 {
-                    await ReplyLinesAsync(response, InfoText(items));
+                    await ReplyLinesAsync(response, InfoText(InfoValues(items)));
                 }
                 break;
             case ControlPath:
@@ -229,21 +231,28 @@ public sealed class CameraState
     }
 
     /// <summary>
-    /// Sends the requested items every interval, without Content-Length framing (each line stands alone), until the
-    /// session is closed, the camera stops answering, the server stops or the client goes away.
+    /// Sends the values the items name, then every interval those of them that changed, without Content-Length framing
+    /// (each line stands alone), until the session is closed, the camera stops answering, the server stops or the
+    /// client goes away.
     /// </summary>
-    private async Task StreamAsync(HttpListenerResponse response, string sessionId, string[] items, int interval, CancellationToken token)
+    private async Task StreamAsync(HttpListenerResponse response, string sessionId, string[]? items, int interval, CancellationToken token)
     {
         response.StatusCode = 200;
         response.ContentType = "text/plain";
         response.AddHeader("Livescope-Status", "0");
         response.SendChunked = true;
+        var sent = new Dictionary<string, string>();
         try
         {
             while (!token.IsCancellationRequested && _isAnswering && SessionIds.Contains(sessionId))
             {
-                await response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(InfoText(items)), token);
-                await response.OutputStream.FlushAsync(token);
+                var changed = InfoValues(items).Where(pair => sent.GetValueOrDefault(pair.Name) != pair.Value).ToList();
+                if (changed.Count > 0)
+                {
+                    changed.ForEach(pair => sent[pair.Name] = pair.Value);
+                    await response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(InfoText(changed)), token);
+                    await response.OutputStream.FlushAsync(token);
+                }
                 await Task.Delay(interval, token);
             }
         }
@@ -362,43 +371,35 @@ public sealed class CameraState
             && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? number : fallback;
     }
 
-    private string InfoText(IEnumerable<string> items)
+    private static string InfoText(IEnumerable<(string Name, string Value)> values)
+    {
+        return string.Concat(values.Select(pair => $"{pair.Name}:={pair.Value}\r\n"));
+    }
+
+    /// <summary>
+    /// The values the items name: an item names each value whose name is the item or begins with it and a dot (c.1.pan
+    /// names c.1.pan, c.1.pan.min, c.1.pan.max and c.1.pan.speed.max); no items name every value.
+    /// </summary>
+    private List<(string Name, string Value)> InfoValues(string[]? items)
     {
         lock (_lock)
         {
-            return string.Concat(items.Distinct()
-                .Select(item => (item, value: InfoValue(item)))
-                .Where(pair => pair.value != null)
-                .Select(pair => $"{pair.item}:={pair.value}\r\n"));
+            var values = new List<(string Name, string Value)>
+            {
+                ("s.hardware.address", MacAddress),
+                ("f.standby", $"{_standby}"),
+                ("f.tally", _tallyOn ? "on" : "off"),
+                ("f.tally.mode", _tallyMode),
+            };
+            foreach (var (name, axis) in new[] { ("pan", _pan), ("tilt", _tilt), ("zoom", _zoom) })
+            {
+                values.Add(($"c.1.{name}", $"{axis.Current}"));
+                values.Add(($"c.1.{name}.min", $"{axis.Min}"));
+                values.Add(($"c.1.{name}.max", $"{axis.Max}"));
+                values.Add(($"c.1.{name}.speed.max", $"{axis.SpeedMax}"));
+            }
+            return values.Where(pair => items is null || items.Any(item => pair.Name == item || pair.Name.StartsWith(item + "."))).ToList();
         }
-    }
-
-    private string? InfoValue(string item)
-    {
-        switch (item)
-        {
-            case "s.hardware.address": return MacAddress;
-            case "f.standby": return $"{_standby}";
-            case "f.tally": return _tallyOn ? "on" : "off";
-            case "f.tally.mode": return _tallyMode;
-        }
-
-        // c.1.{pan|tilt|zoom}[.min|.max|.speed.max]
-        var parts = item.Split('.', 4);
-        var axis = parts.Length >= 3 && parts[0] == "c" && parts[1] == "1"
-            ? parts[2] switch { "pan" => _pan, "tilt" => _tilt, "zoom" => _zoom, _ => null }
-            : null;
-        if (axis is null)
-        {
-            return null;
-        }
-        return parts.Length == 3 ? $"{axis.Current}" : parts[3] switch
-        {
-            "min" => $"{axis.Min}",
-            "max" => $"{axis.Max}",
-            "speed.max" => $"{axis.SpeedMax}",
-            _ => null,
-        };
     }
 
     /// <summary>Livescope-Status of a refusal in standby: 510 while switching, else 509.</summary>

@@ -145,7 +145,10 @@ public sealed class EdgeBoxState
             },
             "mco/active-role-set" => new JsonObject { ["id"] = _activeRoleSetId },
             "mco/license" => new JsonObject { ["status"] = "NOTREGISTERED", ["model"] = "NONE", ["feature"] = "NONE" },
-            "device/cameras" or "mco/overhead-cameras" => new JsonObject { ["cameras"] = Array(_lists[route].Values.Select(WithConnection)) },
+            "device/cameras" or "mco/overhead-cameras" => new JsonObject
+            {
+                ["cameras"] = Array(_lists[route].Values.Select(camera => WithConnection(camera, route == "device/cameras"))),
+            },
             "mco/virtual-cameras" or "mco/role-sets" or "mco/roles" or "mco/cameras" => new JsonObject { [Lists[route].Key] = Array(_lists[route].Values) },
             "mco/settings" => _settings.DeepClone(),
             "mco/stage" => _stage.DeepClone(),
@@ -171,7 +174,20 @@ public sealed class EdgeBoxState
             {
                 ["detection"] = Array(deviceCameras.Select(camera => new JsonObject { ["cameraId"] = Int(camera["cameraId"]), ["objects"] = new JsonArray() })),
             },
-            "device/poses" => new JsonObject { ["poses"] = new JsonArray() },
+            "device/poses" => new JsonObject
+            {
+                ["poses"] = Array(deviceCameras
+                    .Select(camera => (Id: Int(camera["cameraId"]), Pose: FindCamera(camera)?.PoseDevice))
+                    .Where(item => item.Pose is not null)
+                    .Select(item => new JsonObject
+                    {
+                        ["id"] = item.Id,
+                        ["connectionStatus"] = "CONNECTED",
+                        ["address"] = new JsonObject { ["v4"] = item.Pose!.Address, ["v6"] = null },
+                        ["pan"] = item.Pose.Pan,
+                        ["tilt"] = item.Pose.Tilt,
+                    })),
+            },
             _ => null,
         };
         return answer is null ? NotFound() : (200, answer.ToJsonString(JsonOptions));
@@ -399,8 +415,11 @@ public sealed class EdgeBoxState
         };
     }
 
-    /// <summary>The stored camera with macAddress, connectionStatus and modelName of the stand-in answering for it.</summary>
-    private JsonObject WithConnection(JsonObject camera)
+    /// <summary>
+    /// The stored camera with macAddress, connectionStatus and modelName of the stand-in answering for it, and its
+    /// sub-device connected when it is a device camera whose stand-in carries a pose device.
+    /// </summary>
+    private JsonObject WithConnection(JsonObject camera, bool isDeviceCamera)
     {
         var answer = (JsonObject)camera.DeepClone();
         var standIn = FindCamera(camera);
@@ -410,7 +429,8 @@ public sealed class EdgeBoxState
             connection["connectionStatus"] = standIn is null ? "DISCONNECTED" : "CONNECTED";
             connection["modelName"] = standIn?.ModelName;
         }
-        answer["subDeviceConnectionInformation"] = new JsonObject { ["connectionStatus"] = "DISCONNECTED" };
+        var hasPoseDevice = isDeviceCamera && standIn?.PoseDevice is not null;
+        answer["subDeviceConnectionInformation"] = new JsonObject { ["connectionStatus"] = hasPoseDevice ? "CONNECTED" : "DISCONNECTED" };
         return answer;
     }
 

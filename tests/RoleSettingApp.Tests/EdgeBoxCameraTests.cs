@@ -1,6 +1,7 @@
 // The camera jobs against the stand-in: PTZ and overhead cameras registered, edited and deleted on
 // the EdgeBox and connected (J3, J4), reconnected when edited (J3), kept connected and powered on
-// (J5), left as they were by an export (J22), and a camera refusing its credentials.
+// (J5), left as they were by an export (J22), a camera's pose device shown (J21), and a camera
+// refusing its credentials.
 using System.IO;
 using System.Text.Json.Nodes;
 using RoleSettingApp.Actions;
@@ -134,6 +135,21 @@ public class EdgeBoxCameraTests : IDisposable
         _h.Expect(s => s.DeviceState.Cameras is [{ State: CameraState.Connectable, RunningState: FunctionRunningState.Completed }]
             && s.VideoState.ImageList is [{ Image: not null }], "the camera is idle, its video runs and the power-on has completed");
         Assert.Equal(EdgeBoxStandIn.CameraState.Idle, a.StandbyStatus);
+    }
+
+    [Fact]
+    public void J21_PoseDeviceOfACamera_IsShownByThePoseDialog()
+    {
+        var a = _h.Server.Cameras[0];
+        a.PoseDevice = new EdgeBoxStandIn.PoseDevice("127.0.0.2", 1250, -300);
+        _h.AddCamera(1, a);
+        // The row's pose-device button shows once the EdgeBox reports the camera's sub-device connected.
+        _h.Expect(s => s.DeviceState.Cameras is [{ SubDeviceConnectionInformation.ConnectionState: CameraConnectionState.Connected }], "the pose device is connected");
+
+        // The dialog marks itself open; the pose loop then brings what it shows.
+        _h.Dispatch(new UpdateIsPoseDeviceInfoDialogOpenedAction { IsOpened = true });
+        _h.Expect(s => s.DeviceState.Poses is [{ Id: 1, ConnectionStatus: PoseDeviceConnectionStatus.Connected, Address.V4: "127.0.0.2", Pan: 1250, Tilt: -300 }],
+            "the pose device's address and pan/tilt are read");
     }
 
     [Fact]
