@@ -54,6 +54,9 @@ public sealed class CameraState
 
     public int Port { get; }
 
+    /// <summary>The loopback address it listens on; each camera may have its own, as real cameras do.</summary>
+    public string Address { get; init; } = "127.0.0.1";
+
     public string UserName { get; }
 
     public string Password { get; }

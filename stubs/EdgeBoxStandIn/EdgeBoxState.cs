@@ -434,15 +434,13 @@ public sealed class EdgeBoxState
         return answer;
     }
 
-    /// <summary>The camera stand-in answering at the stored address (127.0.0.1 or localhost) and port, if any.</summary>
+    /// <summary>The camera stand-in answering at the stored address and port, if any.</summary>
     private CameraState? FindCamera(JsonObject camera)
     {
         var connection = camera["cameraConnectionInformation"] as JsonObject;
         var address = Str((connection?["address"] as JsonObject)?["v4"]);
         var port = Int(connection?["port"]);
-        return address is "127.0.0.1" or "localhost"
-            ? _cameras.FirstOrDefault(standIn => standIn.Port == port && standIn.IsAnswering)
-            : null;
+        return _cameras.FirstOrDefault(standIn => standIn.Address == address && standIn.Port == port && standIn.IsAnswering);
     }
 
     /// <summary>The areas as posted, completed with the default areas of ids 1 to 4, in id order.</summary>

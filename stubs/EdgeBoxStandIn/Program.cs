@@ -1,5 +1,5 @@
 // Stand-in for the EdgeBox and its PTZ cameras, which can't be had here: reads the command line and runs the
-// stand-in server on 127.0.0.1 until Ctrl+C.
+// stand-in server on loopback addresses until Ctrl+C.
 using System.Net;
 using System.Net.Sockets;
 
@@ -8,7 +8,7 @@ namespace EdgeBoxStandIn;
 internal static class Program
 {
     private const string Usage =
-        "usage: EdgeBoxStandIn [--edgebox-port PORT] [--camera PORT,USER,PASSWORD,MAC[,MODEL]]... [--standby CAMERAPORT]...\n"
+        "usage: EdgeBoxStandIn [--edgebox-port PORT] [--camera [ADDRESS:]PORT,USER,PASSWORD,MAC[,MODEL]]... [--standby CAMERAPORT]...\n"
         + "                      [--pose CAMERAPORT,ADDRESS,PAN,TILT]...";
 
     private static int Main(string[] args)
@@ -24,7 +24,7 @@ internal static class Program
             var isValid = args[i] switch
             {
                 "--edgebox-port" => int.TryParse(value, out edgeBoxPort),
-                "--camera" => fields?.Length is 4 or 5 && int.TryParse(fields[0], out _),
+                "--camera" => fields?.Length is 4 or 5 && Endpoint(fields[0]) is not null,
                 "--standby" => int.TryParse(value, out var port) && standbyPorts.Add(port),
                 "--pose" => fields?.Length == 4 && int.TryParse(fields[0], out var posePort)
                     && IPAddress.TryParse(fields[1], out var address) && address.AddressFamily == AddressFamily.InterNetwork
@@ -39,20 +39,21 @@ internal static class Program
             }
             if (args[i] == "--camera")
             {
-                cameras.Add(fields!);
+                cameras.Add([.. Endpoint(fields![0])!, .. fields[1..]]);
             }
         }
 
-        if (poseDevices.Keys.Any(port => !cameras.Any(f => int.Parse(f[0]) == port)))
+        if (poseDevices.Keys.Any(port => !cameras.Any(f => int.Parse(f[1]) == port)))
         {
             Console.Error.WriteLine(Usage);
             return 2;
         }
 
         using var server = new StandInServer(edgeBoxPort, cameras.Select(f =>
-            new CameraState(int.Parse(f[0]), f[1], f[2], f[3], f.Length > 4 ? f[4] : null, standbyPorts.Contains(int.Parse(f[0])))
+            new CameraState(int.Parse(f[1]), f[2], f[3], f[4], f.Length > 5 ? f[5] : null, standbyPorts.Contains(int.Parse(f[1])))
             {
-                PoseDevice = poseDevices.GetValueOrDefault(int.Parse(f[0])),
+                Address = f[0],
+                PoseDevice = poseDevices.GetValueOrDefault(int.Parse(f[1])),
             }));
         server.Start();
         Console.WriteLine($"EdgeBox stand-in: http://127.0.0.1:{edgeBoxPort}/-wvedge-/");
@@ -60,7 +61,7 @@ internal static class Program
         {
             var standby = camera.StandbyStatus == CameraState.Idle ? string.Empty : " (standby)";
             var pose = camera.PoseDevice is { } p ? $", pose device {p.Address} pan {p.Pan} tilt {p.Tilt}" : string.Empty;
-            Console.WriteLine($"camera stand-in {camera.MacAddress} {camera.ModelName}: http://127.0.0.1:{camera.Port}/ user {camera.UserName}{standby}{pose}");
+            Console.WriteLine($"camera stand-in {camera.MacAddress} {camera.ModelName}: http://{camera.Address}:{camera.Port}/ user {camera.UserName}{standby}{pose}");
         }
         Console.WriteLine("Ctrl+C stops.");
 
@@ -73,4 +74,12 @@ internal static class Program
         stop.Wait();
         return 0;
     }
+
+    /// <summary>A camera's [ADDRESS:]PORT as its loopback address (127.0.0.1 when not given) and port, or null.</summary>
+    private static string[]? Endpoint(string field) => field.Split(':') switch
+    {
+        [var port] when int.TryParse(port, out _) => ["127.0.0.1", port],
+        [var address, var port] when int.TryParse(port, out _) && IPAddress.TryParse(address, out var ip) && IPAddress.IsLoopback(ip) => [address, port],
+        _ => null,
+    };
 }

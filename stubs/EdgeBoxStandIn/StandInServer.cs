@@ -1,13 +1,14 @@
 // Stand-in server for the EdgeBox and its PTZ cameras, which can't be had here: one HTTP listener on 127.0.0.1 for
-// the EdgeBox API and one for each camera, started and stopped in-process (tests) or by Program.
+// the EdgeBox API and one for each camera on its loopback address, started and stopped in-process (tests) or by
+// Program.
 using System.Net;
 using System.Net.Sockets;
 
 namespace EdgeBoxStandIn;
 
 /// <summary>
-/// Listens on http://127.0.0.1:{edgeBoxPort}/-wvedge-/ for the EdgeBox and on http://127.0.0.1:{camera.Port}/ for
-/// each camera; EdgeBox and Cameras hold what they were sent.
+/// Listens on http://127.0.0.1:{edgeBoxPort}/-wvedge-/ for the EdgeBox and on http://{camera.Address}:{camera.Port}/
+/// for each camera; EdgeBox and Cameras hold what they were sent.
 /// </summary>
 public sealed class StandInServer : IDisposable
 {
@@ -41,14 +42,14 @@ public sealed class StandInServer : IDisposable
 
     public void Start()
     {
-        Listen(EdgeBoxPort, (context, _) => EdgeBox.HandleAsync(context));
+        Listen("127.0.0.1", EdgeBoxPort, (context, _) => EdgeBox.HandleAsync(context));
         foreach (var camera in Cameras)
         {
             camera.AnsweringChanged = isAnswering =>
             {
                 if (isAnswering)
                 {
-                    Listen(camera.Port, camera.HandleAsync);
+                    Listen(camera.Address, camera.Port, camera.HandleAsync);
                 }
                 else
                 {
@@ -57,7 +58,7 @@ public sealed class StandInServer : IDisposable
             };
             if (camera.IsAnswering)
             {
-                Listen(camera.Port, camera.HandleAsync);
+                Listen(camera.Address, camera.Port, camera.HandleAsync);
             }
         }
     }
@@ -82,10 +83,10 @@ public sealed class StandInServer : IDisposable
 
     public void Dispose() => Stop();
 
-    private void Listen(int port, Func<HttpListenerContext, CancellationToken, Task> handle)
+    private void Listen(string address, int port, Func<HttpListenerContext, CancellationToken, Task> handle)
     {
         var listener = new HttpListener();
-        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Prefixes.Add($"http://{address}:{port}/");
         listener.Start();
         lock (_listeners)
         {

@@ -16,7 +16,8 @@ namespace RoleSettingApp.Tests;
 
 public class EdgeBoxCameraTests : IDisposable
 {
-    private readonly StandInHarness _h = new(cameras: 2);
+    // The first two cameras share an address, for a port edit; the third has its own.
+    private readonly StandInHarness _h = new(cameras: 3, addresses: ["127.0.0.1", "127.0.0.1", "127.0.0.2"]);
 
     public EdgeBoxCameraTests() => _h.Connect();
 
@@ -29,7 +30,7 @@ public class EdgeBoxCameraTests : IDisposable
     [Fact]
     public void J3_PtzCameras_RegisteredConnectedEditedAndDeleted()
     {
-        var (a, b) = (_h.Server.Cameras[0], _h.Server.Cameras[1]);
+        var (a, b) = (_h.Server.Cameras[0], _h.Server.Cameras[2]);
         _h.AddCamera(1, a);
         // A second camera with the same credentials connects as well.
         _h.AddCamera(2, b);
@@ -46,6 +47,8 @@ public class EdgeBoxCameraTests : IDisposable
         _h.ExpectEdgeBox("device/cameras", j => Ids(j).SequenceEqual([1]), "the EdgeBox has forgotten camera 2");
         _h.ExpectEdgeBox("mco/cameras", j => Ids(j).SequenceEqual([1]), "and its auto-controlled camera");
         _h.Expect(s => s.DeviceState.Cameras is [{ Position.X: 100 } camera] && IsConnected(camera, a), "camera 1 stays connected as edited");
+        _h.Expect(s => s.VideoState.ImageList.All(v => v.MacAddress != b.MacAddress) && b.SessionIds.Count == 0 && a.SessionIds.Count == 1,
+            "camera 2's connection is closed");
     }
 
     [Fact]

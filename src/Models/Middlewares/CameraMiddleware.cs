@@ -610,7 +610,7 @@ namespace RoleSettingApp.Models.Middlewares
             // 接続済みデバイスから削除するデバイスを取得し、削除処理を実行する
             var removeList =
                 currentDeviceList
-                .Where(c => macKeyList.Exists(mac => mac == c.MacAddressFromDevice))
+                .Where(c => macKeyList.Exists(mac => mac == c.MacAddressFromDevice?.Replace(":", string.Empty).ToUpper()))
                 .Where(c => !keepDeviceList.Exists(d => d.CameraConnectionInformation?.Address?.V4 == c.CameraConnectionInformation?.Address?.V4))
                 .Select(s => s.MacAddressFromDevice)
                 .ToList();

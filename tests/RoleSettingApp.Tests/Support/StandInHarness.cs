@@ -21,16 +21,20 @@ public sealed class StandInHarness : IDisposable
     private static int _cameraCount;
 
     /// <param name="cameras">Camera stand-ins to start, in standby.</param>
+    /// <param name="addresses">Their loopback addresses, 127.0.0.1 for those not given.</param>
     /// <param name="keyBoard">The keyboard middleware; by default one that passes every action on,
     /// since the program's installs a Windows hook.</param>
-    public StandInHarness(int cameras = 0, Middleware<State>? keyBoard = null)
+    public StandInHarness(int cameras = 0, Middleware<State>? keyBoard = null, string[]? addresses = null)
     {
         if (Directory.Exists(TestSettingsFolder.SettingsDirectory))
         {
             Directory.Delete(TestSettingsFolder.SettingsDirectory, true);
         }
-        Server = new StandInServer(StandInServer.GetFreePort(), Enumerable.Range(0, cameras).Select(_ => new CameraStandIn(
-            StandInServer.GetFreePort(), User, Password, $"02:00:00:00:00:{Interlocked.Increment(ref _cameraCount):X2}", isStandby: true)));
+        Server = new StandInServer(StandInServer.GetFreePort(), Enumerable.Range(0, cameras).Select(i => new CameraStandIn(
+            StandInServer.GetFreePort(), User, Password, $"02:00:00:00:00:{Interlocked.Increment(ref _cameraCount):X2}", isStandby: true)
+        {
+            Address = addresses?.ElementAtOrDefault(i) ?? "127.0.0.1",
+        }));
         Server.Start();
         Store = Ui.Invoke(() => StoreFactory.Create(null!, FileIO.Instance, Dialogs, ExecuteProcess.Instance,
             EdgeBoxProtocolFactory.Instance, CameraProtocolFactory.Instance, keyBoard ?? (store => next => next)));
@@ -96,7 +100,7 @@ public sealed class StandInHarness : IDisposable
             DeviceType = new DeviceType { Type = ConnectionDeviceType.REMOTE_CAMERA },
             CameraConnectionInformation = new ConnectionInformation
             {
-                Address = new IpAddress { V4 = "127.0.0.1" },
+                Address = new IpAddress { V4 = standIn.Address },
                 PortNo = standIn.Port,
                 UserName = User,
                 Password = Password,
