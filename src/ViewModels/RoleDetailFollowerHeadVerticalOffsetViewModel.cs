@@ -147,11 +147,12 @@ public class RoleDetailFollowerHeadVerticalOffsetViewModel : RoleDetailSettingsI
     /// </summary>
     protected override void InitializeBeforeSubscribing()
     {
-        // The track spans -15 to 15 with a tick mark every 5 units.
+        // The track spans -15 to 15 with a tick mark every 5 units, and its plus and minus buttons
+        // move one HeadVerticalOffset step of 5.
         this.FollowerHeadVerticalOffsetMaxValue = 15;
         this.FollowerHeadVerticalOffsetMinValue = -15;
         this.FollowerHeadVerticalOffsetTickFrequency = 5;
-        this.FollowerHeadVerticalOffsetTickValue = 1;
+        this.FollowerHeadVerticalOffsetTickValue = 5;
         this.ValueRange = Resources.headroomHyphenRange;
     }
 
