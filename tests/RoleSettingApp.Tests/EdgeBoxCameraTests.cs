@@ -47,7 +47,7 @@ public class EdgeBoxCameraTests : IDisposable
         _h.ExpectEdgeBox("device/cameras", j => Ids(j).SequenceEqual([1]), "the EdgeBox has forgotten camera 2");
         _h.ExpectEdgeBox("mco/cameras", j => Ids(j).SequenceEqual([1]), "and its auto-controlled camera");
         _h.Expect(s => s.DeviceState.Cameras is [{ Position.X: 100 } camera] && IsConnected(camera, a), "camera 1 stays connected as edited");
-        _h.Expect(s => s.VideoState.ImageList.All(v => v.MacAddress != b.MacAddress) && b.SessionIds.Count == 0 && a.SessionIds.Count == 1,
+        _h.Expect(s => s.VideoState.ImageList.All(v => v.MacAddress != b.MacAddress) && !CameraProtocolFactory.Instance.ExistsCameraProtocol(b.MacAddress),
             "camera 2's connection is closed");
     }
 
