@@ -604,13 +604,11 @@ namespace RoleSettingApp.Models.Middlewares
         /// </summary>
         private void ExecuteConnectSequence(List<Models.States.Camera> currentDeviceList, List<Models.States.Camera> updateDeviceList, List<Models.States.Camera> keepDeviceList, bool isOverheadCam, Dispatcher next)
         {
-            // MacAddress Keysより、現在接続されているデバイスからmacAddressを取得
-            var macKeyList = this._cameraProtocolFactory.GetCameraProtocolKeys();
-
             // 接続済みデバイスから削除するデバイスを取得し、削除処理を実行する
+            // The factory compares a MAC address in its own key form, as below for the kept cameras.
             var removeList =
                 currentDeviceList
-                .Where(c => macKeyList.Exists(mac => mac == c.MacAddressFromDevice?.Replace(":", string.Empty).ToUpper()))
+                .Where(c => c.MacAddressFromDevice != null && this._cameraProtocolFactory.ExistsCameraProtocol(c.MacAddressFromDevice))
                 .Where(c => !keepDeviceList.Exists(d => d.CameraConnectionInformation?.Address?.V4 == c.CameraConnectionInformation?.Address?.V4))
                 .Select(s => s.MacAddressFromDevice)
                 .ToList();
