@@ -131,6 +131,8 @@ public class EdgeBoxCameraTests : IDisposable
     {
         var a = _h.Server.Cameras[0];
         _h.AddCamera(1, a);
+        // The tile shows its power-on button once the program's own stream reports the camera in standby.
+        _h.Expect(s => s.VideoState.ImageList is [{ State: FetchState.Standby }], "the video shows the camera in standby");
 
         // The monitoring tile's power-on button.
         _h.Dispatch(new ExecutePowerOnClickedAction { MacAddresses = [_h.State.DeviceState.Cameras.Single().MacAddressFromDevice!] });

@@ -74,7 +74,9 @@ public sealed class StandInHarness : IDisposable
 
     /// <summary>
     /// Starts the program and sets the EdgeBox address as the system connection settings do, then
-    /// waits until the connect-time check has run: the licence loop that follows it has answered.
+    /// waits until the connect-time check has run: the licence loop that follows it has answered,
+    /// and the settings loop started with it has brought the EdgeBox's cameras once, so that a save
+    /// made next doesn't cross its first read.
     /// </summary>
     public void Connect(int? port = null)
     {
@@ -87,6 +89,8 @@ public sealed class StandInHarness : IDisposable
             },
             new AfterSystemConnectionSettingsApplyBuutonClickedAction());
         Expect(s => s.McoState.LicenseStatus != licence, "the EdgeBox is connected and checked");
+        var devices = State.DeviceState;
+        Expect(s => s.DeviceState != devices, "the EdgeBox's settings are read");
     }
 
     /// <summary>
@@ -128,7 +132,7 @@ public sealed class StandInHarness : IDisposable
     {
         var camera = Camera(id, standIn);
         SaveCameras([.. State.DeviceState.Cameras, camera], [camera]);
-        Expect(s => IsConnected(s.DeviceState.Cameras.SingleOrDefault(c => c.Id == id), standIn) && s.DeviceState.PtzInfos.Any(p => p.CameraId == id),
+        Expect(s => IsConnected(s.DeviceState.Cameras.SingleOrDefault(c => c.Id == id), standIn) && s.DeviceState.PtzInfos.Any(p => p.CameraId == id && p.Pan != string.Empty),
             $"camera {id} is connected");
         return camera;
     }
