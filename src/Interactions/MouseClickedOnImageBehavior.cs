@@ -1,7 +1,7 @@
 /*
  * Turns a left-button press and release on an Image into a click report for a view-model command,
  * ignoring releases that moved beyond the system drag thresholds. Mouse down stores the position
- * and captures the mouse, mouse move updates the stored point while captured, and mouse up
+ * and captures the mouse, mouse move tracks the latest point while captured, and mouse up
  * compares the positions, reports the click and releases capture.
  */
 using System.Windows;
@@ -16,6 +16,7 @@ namespace RoleSettingApp.Interactions;
 public class MouseClickedOnImageBehavior : Behavior<Image>
 {
     private Point _startPoint;
+    private Point _lastPoint;
 
     public static readonly DependencyProperty OnMouseUpCommandProperty =
         DependencyProperty.Register(nameof(OnMouseUpCommand), typeof(DelegateCommand<ClickedInfo>), typeof(MouseClickedOnImageBehavior));
@@ -28,8 +29,7 @@ public class MouseClickedOnImageBehavior : Behavior<Image>
 
     internal void OnMouseUp(object sender, MouseButtonEventArgs e)
     {
-        // Because OnMouseMove overwrites _startPoint while the mouse is captured, this delta is
-        // measured from the last move event, not from the press.
+        // This delta is measured from the press position stored by OnMouseDown.
         var dragDelta = e.GetPosition(AssociatedObject) - _startPoint;
 
         if (SystemParameters.MinimumHorizontalDragDistance >= Math.Abs(dragDelta.X) &&
@@ -65,7 +65,7 @@ public class MouseClickedOnImageBehavior : Behavior<Image>
     {
         var currentPoint = e.GetPosition(AssociatedObject);
 
-        if (AssociatedObject.IsMouseCaptured) _startPoint = currentPoint;
+        if (AssociatedObject.IsMouseCaptured) _lastPoint = currentPoint;
     }
 
     private void OnMouseDown(object sender, MouseButtonEventArgs e)
