@@ -36,15 +36,22 @@ namespace RoleSettingApp.Interactions
         protected override void OnAttached()
         {
             base.OnAttached();
-            AssociatedObject.LostFocus += (_, __) => ApplyFormat();
+            AssociatedObject.LostFocus += OnLostFocusOrLoaded;
             AssociatedObject.TextChanged += OnTextChanged;
-            AssociatedObject.Loaded += (_, __) => ApplyFormat();     // initial paint
+            AssociatedObject.Loaded += OnLostFocusOrLoaded;     // initial paint
         }
 
         protected override void OnDetaching()
         {
+            AssociatedObject.LostFocus -= OnLostFocusOrLoaded;
             AssociatedObject.TextChanged -= OnTextChanged;
+            AssociatedObject.Loaded -= OnLostFocusOrLoaded;
             base.OnDetaching();
+        }
+
+        private void OnLostFocusOrLoaded(object? sender, RoutedEventArgs e)
+        {
+            ApplyFormat();
         }
 
         private static void OnFormatChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
