@@ -243,6 +243,11 @@ public class HttpCommunication
         {
             return await Client.GetAsync(url, token);
         }
+        catch (OperationCanceledException) when (token.IsCancellationRequested)
+        {
+            // キャンセルは呼び出し元へ伝播させる（ラップしない）
+            throw;
+        }
         catch (Exception ex)
         {
             Logger.Error(ex, url);

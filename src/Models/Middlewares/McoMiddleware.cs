@@ -373,7 +373,14 @@ namespace RoleSettingApp.Models.Middlewares
                 // The verification request is cancelled after _verifyPrerequisitesTimeout
                 // milliseconds.
                 CancellationTokenSource verifyTimeoutCTS = new CancellationTokenSource(TimeSpan.FromMilliseconds(_verifyPrerequisitesTimeout));
-                result = await edgeBoxProtocol.GetVerification(verifyTimeoutCTS.Token);
+                try
+                {
+                    result = await edgeBoxProtocol.GetVerification(verifyTimeoutCTS.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    // A device that misses the budget keeps the failure result.
+                }
             }
 
             return result;
@@ -903,7 +910,14 @@ namespace RoleSettingApp.Models.Middlewares
             if (edgeBoxProtocol != null)
             {
                 CancellationTokenSource verifyTimeoutCTS = new CancellationTokenSource(TimeSpan.FromMilliseconds(_edgeBoxAliveTimeout));
-                result = await edgeBoxProtocol.GetMcoStatus(verifyTimeoutCTS.Token);
+                try
+                {
+                    result = await edgeBoxProtocol.GetMcoStatus(verifyTimeoutCTS.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    // A device that misses the budget keeps the failure result.
+                }
             }
 
             return result;
