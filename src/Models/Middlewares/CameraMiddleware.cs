@@ -813,7 +813,7 @@ namespace RoleSettingApp.Models.Middlewares
                             device.CameraConnectionInformation.Password,
                             device.CameraConnectionInformation.IsGuest,
                             false,
-                            (uint)device.CameraConnectionInformation.PortNo.Value,
+                            (uint)(device.CameraConnectionInformation.PortNo ?? 0),
                             macAddress,
                             this._context);
 
@@ -887,7 +887,7 @@ namespace RoleSettingApp.Models.Middlewares
                 }, null);
             }
 
-            Parallel.ForEach(this.MacAddressesToProtocol(macAddresses), new ParallelOptions { MaxDegreeOfParallelism = MaxDegreeOfParallelism }, async (target) =>
+            Parallel.ForEach(this.MacAddressesToProtocol(macAddresses).Where(p => p != null), new ParallelOptions { MaxDegreeOfParallelism = MaxDegreeOfParallelism }, async (target) =>
             {
                 // A failed power-on is only logged, and that camera's running state gets no
                 // further update from this method.
