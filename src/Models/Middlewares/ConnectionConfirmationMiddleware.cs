@@ -239,13 +239,14 @@ namespace RoleSettingApp.Models.Middlewares
             }, token);
             return;
 
-            // Disposes and removes this MAC's polling entry if it is still present; when a stop
-            // method has already removed it, nothing happens, so the source is not disposed twice.
+            // Disposes and removes this MAC's polling entry if it is still this loop's own; when a
+            // stop method has already removed or replaced it, nothing happens, so the source is not
+            // disposed twice.
             void AliveloopAbort()
             {
                 lock (_pollingLock)
                 {
-                    if (_pollingTable.TryGetValue(macAddress, out var value))
+                    if (_pollingTable.TryGetValue(macAddress, out var value) && ReferenceEquals(value, tokenSource))
                     {
                         value.Dispose();
                         _pollingTable.Remove(macAddress);
