@@ -98,5 +98,9 @@ public class EdgeBoxCalibrationTests : IDisposable
 
         _h.Expect(s => s.CalibrationSettingState.Calibration.CalibrationResult is { Status: CalibrationStatus.Success, LastCompletedTime: not null }, "the calibration run succeeds");
         Assert.Equal("INVERT", (string)_h.EdgeBox("mco/calibration")["flipMode"]!);
+
+        // Saving the cameras writes the settings file without the result, and the program keeps it.
+        _h.SaveCameras([.. _h.State.DeviceState.Cameras]);
+        Assert.Equal(CalibrationStatus.Success, _h.State.CalibrationSettingState.Calibration.CalibrationResult?.Status);
     }
 }

@@ -559,7 +559,7 @@ namespace RoleSettingApp.Models.Middlewares
                 Cameras = existDeviceSetting == false ? null : deviceSetting.Cameras.Select(c => CreateCamera(c, isEncrypt, existCalibrationSetting)).ToList(),
                 McoCameras = existDeviceSetting == false ? null : deviceSetting.McoCameras,
                 OverheadCameras = existDeviceSetting == false ? null : deviceSetting.OverheadCameras.Select(c => CreateCamera(c, isEncrypt, existCalibrationSetting)).ToList(),
-                Calibration = existCalibrationSetting == false ? null : deviceSetting.Calibration
+                Calibration = existCalibrationSetting == false ? null : CloneByJson(deviceSetting.Calibration)
             };
 
             if (devicesetting.Calibration != null)
@@ -568,6 +568,12 @@ namespace RoleSettingApp.Models.Middlewares
             }
 
             return devicesetting;
+        }
+
+        // JSON経由で複製する
+        private T CloneByJson<T>(T source)
+        {
+            return JsonSerializer.Deserialize<T>(JsonSerializer.Serialize(source, _jsonOptions), _jsonOptions);
         }
 
         // 暗号化の処理
