@@ -557,6 +557,11 @@ namespace RoleSettingApp.Models.Middlewares
 				// elsewhere can find it.
 				lock (_tokenLock)
 				{
+					if (_tokenTable.TryGetValue(macAddress, out var previous))
+					{
+						previous.Cancel();
+						previous.Dispose();
+					}
 					_tokenTable[macAddress] = source;
 				}
 
@@ -566,11 +571,23 @@ namespace RoleSettingApp.Models.Middlewares
 				// started.
 				if (token.IsCancellationRequested || !_cameraProtocolFactory.ExistsCameraProtocol(macAddress))
 				{
+					lock (_tokenLock)
+					{
+						if (_tokenTable.TryGetValue(macAddress, out var current) && current == source)
+						{
+							_tokenTable.Remove(macAddress);
+							source.Dispose();
+						}
+					}
+					if (!token.IsCancellationRequested)
+					{
+						CloseSession(p);
+					}
 					return;
 				}
 				// The callback handles three cases. On success it posts extraction to the context;
-				// if the token was cancelled it disposes and drops the table entry when one is
-				// still present; on any other failure it posts FailedFetchInformtionAction.
+				// if the token was cancelled it disposes and drops the table entry when its own
+				// entry is still present; on any other failure it posts FailedFetchInformtionAction.
 				p.GetInformation((isSuccess, rawValues) =>
 				 {
 					 if (!token.IsCancellationRequested && isSuccess)
@@ -584,7 +601,7 @@ namespace RoleSettingApp.Models.Middlewares
 					 {
 						 lock (_tokenLock)
 						 {
-							 if (_tokenTable.ContainsKey(macAddress))
+							 if (_tokenTable.TryGetValue(macAddress, out var current) && current == source)
 							 {
 								 _tokenTable[macAddress].Dispose();
 								 _tokenTable.Remove(macAddress);
