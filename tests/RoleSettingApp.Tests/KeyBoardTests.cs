@@ -205,9 +205,15 @@ public class KeyBoardTests : IDisposable
     {
         Status(MachineStatus.Idle);
 
-        Press(Keys.LControlKey, Keys.LMenu, Keys.LWin, Keys.NumPad0);
-
+        Down(Keys.LControlKey);
+        Down(Keys.LMenu);
+        Down(Keys.LWin);
+        Down(Keys.NumPad0);
         Assert.True(UiContext.WaitUntil(() => EdgeBoxRuns(20)));
+
+        // Auto-repeat of the held digit does not start its page's set 10.
+        Down(Keys.NumPad0);
+        Assert.True(HoldsFor(() => EdgeBoxRuns(20)));
     }
 
     [Fact]
@@ -227,6 +233,18 @@ public class KeyBoardTests : IDisposable
         Up(Keys.D7);
         Down(Keys.D7);
         Assert.True(UiContext.WaitUntil(() => EdgeBoxRuns(7)));
+
+        // Ctrl+Alt+T held turns the tally lock on once, and its auto-repeat does not turn it off.
+        Up(Keys.D7);
+        Down(Keys.T);
+        Assert.True(UiContext.WaitUntil(() => TallyLock == "ON"));
+        Dispatch(new SettingInformationFetchedAction
+        {
+            McoSettings = new McoSettings { TallyLock = OnOff.On },
+            CalibrationSetting = new CalibrationSettingState(),
+        });
+        Down(Keys.T);
+        Assert.True(HoldsFor(() => TallyLock == "ON"));
     }
 
     /// <summary>

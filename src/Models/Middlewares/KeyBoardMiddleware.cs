@@ -159,7 +159,7 @@ namespace RoleSettingApp.Models.Middlewares
             {
                 // Only handle individual role set keys if a combination wasn't just handled
                 if (_windowProcess.IsAppActive() && IsMonitoringTabActive() && IsMcoConnected() &&
-                    !_handledCombinationRoleIds.Contains(roleSetId) && !combinationHandled)
+                    !_handledCombinationRoleIds.Contains(roleSetId) && !_handledCombinationRoleIds.Contains(roleSetId + 10) && !combinationHandled)
                 {
                     // Marking the event handled stops the keystroke from going further, and this
                     // happens only when the shortcut is actually acted on.
@@ -174,7 +174,8 @@ namespace RoleSettingApp.Models.Middlewares
             else if (_specialKeyMap.ContainsKey(e.KeyCode))
             {
                 // Handled code detailed in above else if statement
-                if (_windowProcess.IsAppActive() && IsMonitoringTabActive() && IsMcoConnected())
+                if (_windowProcess.IsAppActive() && IsMonitoringTabActive() && IsMcoConnected() &&
+                    !_handledCombinationRoleIds.Contains(-(int)e.KeyCode))
                 {
                     e.Handled = true;
                     // Q, T and the arrow keys are not recorded in the handled set, so each
