@@ -1403,7 +1403,7 @@ namespace RoleSettingApp.Models.Middlewares
                     },
                     HeadVerticalOffset = (int)item.HeadVerticalOffset,
                     TrackingSensitivity = (int)item.TrackingSensitivity,
-                    TargetSizeRange = new()
+                    TargetSizeRange = item.TargetSizeRange is null ? null : new RangeValue
                     {
                         Minimum = item.TargetSizeRange.Minimum == null ? null : (double)(int)item.TargetSizeRange.Minimum,
                         Maximum = item.TargetSizeRange.Maximum == null ? null : (double)(int)item.TargetSizeRange.Maximum,
