@@ -234,7 +234,7 @@ public class WebviewProtocol : CameraProtocol
                         // WvHttp.LineToPair splits the line; lines with an empty value are neither
                         // stored nor treated as data.
                         var keyValue = WvHttp.LineToPair(line);
-                        if (keyValue.Key.ToLower().StartsWith(contentLengthHeader))
+                        if (keyValue.Key.StartsWith(contentLengthHeader, StringComparison.OrdinalIgnoreCase))
                         {
                             contentLength = int.Parse(WvHttp.SplitStringFirstSeparator(keyValue.Key, ":").Value);
                         }
