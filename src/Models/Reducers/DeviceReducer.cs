@@ -402,6 +402,7 @@ namespace RoleSettingApp.Models.Reducers
                     ));
                 // Each incoming camera is merged with its current entry, and the list then passes
                 // through CopyUtils.DeepCopy. A null result falls back to an empty list.
+                List<Camera> previousCameras = current.Cameras;
                 current.Cameras = CopyUtils.DeepCopy(cameraList.Select(d => UpdateCameraWhenRegisteringOrChanging(current.Cameras, d)).ToList()) ?? new List<Camera>();
 
                 // Only cameras whose connection details were unchanged get their snapshot values
@@ -432,7 +433,7 @@ namespace RoleSettingApp.Models.Reducers
                 List<PtzInfo> ptzInfos = new List<PtzInfo>();
                 foreach (var cam in current.Cameras)
                 {
-                    Camera? matchingCamera = current.Cameras.FirstOrDefault(c => c.Id == cam.Id);
+                    Camera? matchingCamera = previousCameras.FirstOrDefault(c => c.Id == cam.Id);
                     if (matchingCamera == null || matchingCamera.CameraConnectionInformation?.Address?.V4 != cam.CameraConnectionInformation?.Address?.V4)
                     {
                         ptzInfos.Add(CreateEmptyPtzForCamera(cam.Id));
@@ -472,6 +473,7 @@ namespace RoleSettingApp.Models.Reducers
                 // placements with incoming ones.
                 current.HasOverheadCamerasPosition = AreAllPositionsSet(overheadCameraList);
                 current.OverheadCamerasPositionHasDifference = AreOverheadCamerasPositionsDifferent(current.OverheadCameras, overheadCameraList);
+                List<Camera> previousOverheadCameras = current.OverheadCameras;
                 current.OverheadCameras = CopyUtils.DeepCopy(overheadCameraList.Select(d => UpdateCameraWhenRegisteringOrChanging(current.OverheadCameras, d)).ToList()) ?? new List<Camera>();
                 // This is the same restore of live connection values as for ordinary cameras,
                 // using the overhead snapshot.
@@ -495,7 +497,7 @@ namespace RoleSettingApp.Models.Reducers
                 List<PtzInfo> ptzInfos = new List<PtzInfo>();
                 foreach (var cam in current.OverheadCameras)
                 {
-                    Camera? matchingCamera = current.OverheadCameras.FirstOrDefault(c => c.Id == cam.Id);
+                    Camera? matchingCamera = previousOverheadCameras.FirstOrDefault(c => c.Id == cam.Id);
                     if (matchingCamera == null || matchingCamera.CameraConnectionInformation?.Address?.V4 != cam.CameraConnectionInformation?.Address?.V4)
                     {
                         ptzInfos.Add(CreateEmptyPtzForCamera(cam.Id));
