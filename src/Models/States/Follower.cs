@@ -77,7 +77,8 @@ namespace RoleSettingApp.Models.States
 
                 // A TargetSize member name, matched without regard to case, is turned into its int
                 // through TargetSizeMapping.TargetSizeToInt rather than cast directly.
-                if (Enum.TryParse<RoleSettingApp.Models.States.TargetSize>(s, ignoreCase: true, out var ts))
+                if (!int.TryParse(s, out _)
+                    && Enum.TryParse<RoleSettingApp.Models.States.TargetSize>(s, ignoreCase: true, out var ts))
                 {
                     return RoleSettingApp.Common.TargetSizeMapping.TargetSizeToInt((int)ts);
                 }
