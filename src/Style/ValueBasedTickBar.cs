@@ -332,7 +332,7 @@ namespace RoleSettingApp.Style
                 return;
             }
 
-            var yPosition = Math.Round(position) + 0.5;
+            var yPosition = Math.Round(span - position) + 0.5;
             // Left ticks reach the right edge, and Right ticks start at the left edge.
             if (Placement == TickBarPlacement.Left)
             {
