@@ -792,6 +792,7 @@ public class AnalysisDrawingAreaViewModel : BindableBase
             }
         }
 
+        var matched = new HashSet<CameraObject>();
         foreach (var newCameraItem in newCameraList)
         {
             var index = Items
@@ -800,7 +801,7 @@ public class AnalysisDrawingAreaViewModel : BindableBase
                 {
                     var camera = x.Item as CameraObject;
 
-                    return camera != null && camera.ID == newCameraItem.ID;
+                    return camera != null && camera.ID == newCameraItem.ID && !matched.Contains(camera);
                 })
                 ?.Index ?? -1;
 
@@ -819,11 +820,18 @@ public class AnalysisDrawingAreaViewModel : BindableBase
                 ((CameraObject)Items[index]).LeaderRolePost = newCameraItem.LeaderRolePost;
                 ((CameraObject)Items[index]).Leader = newCameraItem.Leader;
                 ((CameraObject)Items[index]).FollowTarget = newCameraItem.FollowTarget;
+                matched.Add((CameraObject)Items[index]);
             }
             else
             {
                 Items.Add(newCameraItem);
+                matched.Add(newCameraItem);
             }
+        }
+
+        foreach (var item in Items.OfType<CameraObject>().Where(x => !matched.Contains(x)).ToList())
+        {
+            Items.Remove(item);
         }
     }
 
