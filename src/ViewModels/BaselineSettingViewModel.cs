@@ -293,9 +293,9 @@ public class BaselineSettingViewModel : BindableBase, IDisposable
     {
         FloorMarkerId = id;
 
-        // Ids below 4 all map to index 0, and larger ids map to id - 1. For example, id 2 selects
-        // index 0 and id 5 selects index 4, while an id above 5 leaves every entry false.
-        int selectListIndex = id < 4 ? 0 : id - 1;
+        // Ids below 2 map to index 0, and larger ids map to id - 1. For example, id 2 selects
+        // index 1 and id 5 selects index 4, while an id above 5 leaves every entry false.
+        int selectListIndex = id < 2 ? 0 : id - 1;
         // A new list is built so that SetProperty sees a different reference and raises a change;
         // changing entries in place would not notify the view.
         FloorMarkerSelectList = [.. FloorMarkerSelectList.Select((_, index) => index == selectListIndex)];
