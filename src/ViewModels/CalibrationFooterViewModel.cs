@@ -94,10 +94,10 @@ namespace RoleSettingApp.ViewModels
                 .DistinctUntilChanged(s => new { s.McoState.Status })
                 .Subscribe(state =>
                 {
-                    // Both calls use the same state snapshot, so the result check sees IsMeasuring
-                    // as it was before any dispatch made here.
+                    // The result check reads IsMeasuring from the store after McoStateChanged, so a
+                    // flag cleared there is already seen as off.
                     McoStateChanged(state.McoState.Status);
-                    OnCompletedDialogOpened(state.ApplicationState.IsMeasuring, state.CalibrationSettingState.Calibration.CalibrationResult?.Status, state.McoState.Status, state.ApplicationState.IsCameraMeasurementDialogOpened);
+                    OnCompletedDialogOpened(_store.GetState().ApplicationState.IsMeasuring, state.CalibrationSettingState.Calibration.CalibrationResult?.Status, state.McoState.Status, state.ApplicationState.IsCameraMeasurementDialogOpened);
                 });
 
             // ② Calibration/Cameras/OverheadCameras のいずれかが変わったとき
