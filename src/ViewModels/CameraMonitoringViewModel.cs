@@ -175,6 +175,12 @@ namespace RoleSettingApp.ViewModels
                 ImageAreas.Add(new MonitoredCamera(store, null, null, null, i, VideoStatus.Unconnected, string.Empty, null, i + 1, false)); // 順番とIDを同期
             }
 
+            // Apply the current store state now that the tiles exist.
+            var current = _store.GetState();
+            ApplyChange(current.DeviceState.Cameras, current.McoState.Roles, current.McoState.ActiveRoleSet.Id, current.McoState.VirtualCameras, current.McoState.RoleSets, current.VideoState.ImageList);
+            CameraStateChanged(current.DeviceState.Cameras);
+            ApplyFailSafeChange(current.McoState.Status, current.McoState.ActiveRoleSet.Id, current.RoleSetSettingState.RoleSetList, current.RoleSettingState.RoleList, current.McoState?.AdjustmentMethod?.CompositionAdjustment, current.DeviceState.Cameras);
+
         }
 
         public double ListViewHeight { get { return _listViewHeight; } set => SetProperty(ref _listViewHeight, value); }

@@ -236,6 +236,11 @@ namespace RoleSettingApp.ViewModels
 					                  null,
 					                  1 + OffsetFromOrderToId,
 					                  false));
+
+			// Apply the current store state now that the tiles exist.
+			var current = _store.GetState();
+			ApplyChange(current.DeviceState.OverheadCameras, current.VideoState.ImageList);
+			CameraStateChanged(current.DeviceState.OverheadCameras);
 		}
 
         //-------------------------
