@@ -122,7 +122,7 @@ namespace RoleSettingApp.ViewModels
         }
         public DelegateCommand OnCancelButtonClicked
         {
-            get => _onCancelButtonClicked ?? (_onCancelButtonClicked = new DelegateCommand(() => CloseDialog()));
+            get => _onCancelButtonClicked ?? (_onCancelButtonClicked = new DelegateCommand(() => CloseDialog(false)));
         }
         #endregion
 
