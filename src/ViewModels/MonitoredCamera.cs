@@ -145,13 +145,16 @@ public class MonitoredCamera : MonitoringRoleSettings, IDisposable {
     // Auto-control flags depend both on the MCO camera list and on whether DeviceState lists this
     // device.
     _mcoCameraUnsubscriber = store
-      .DistinctUntilChanged(state => (state.McoState.Status, state.McoState.Cameras))
+      .DistinctUntilChanged(state => (state.McoState.Status, state.McoState.Cameras, state.DeviceState.Cameras))
       .Subscribe(state => McoCameraStateChange(state.McoState.Cameras, state.McoState.Status, state.DeviceState.Cameras));
     // The key is the role resolved for this tile's virtual camera, so switching role sets or
     // relationships only triggers a refresh when the resolved role differs.
     _roleUnsubscriber = store
       .DistinctUntilChanged(state => CurrentRole(state, virtualCameraId))
-      .Subscribe(state => InitializeRoleSettings(CurrentRole(state, virtualCameraId), state.McoState.Status));
+      .Subscribe(state => {
+        _roleInfo = CurrentRole(state, virtualCameraId);
+        InitializeRoleSettings(_roleInfo, state.McoState.Status);
+      });
     // Normal and overhead cameras sit in separate lists. Each subscription yields null for the
     // kind this tile is not, so it never reacts to the other list.
     _runningCameraStateUnsubscriber = _store

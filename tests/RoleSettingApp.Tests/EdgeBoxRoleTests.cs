@@ -124,7 +124,7 @@ public class EdgeBoxRoleTests : IDisposable
     public void J14_LiveTrim_IsSentOnlyFromTheMonitoringScreen_AStepOfFiveAPress()
     {
         _h.Post("mco/roles", FollowerRole);
-        _h.Post("mco/role-sets", """{"roleSets":[{"id":1,"name":"Talk","relationshipsDiagram":[{"virtualCameraId":1,"roleId":3}]}]}""");
+        _h.Post("mco/role-sets", """{"roleSets":[{"id":1,"name":"Talk","relationshipDiagram":[{"virtualCameraId":1,"roleId":3}]}]}""");
         _h.Ui.Invoke(() => new RoleSetSettingViewModel(_h.Store, _h.Dialogs));
         _h.Expect(s => s.RoleSettingState.RoleList is [_] && s.McoState.RoleSets is [_], "the program holds the role set");
         _h.Dispatch(new McoStartRequestedAction { ActiveRoleSet = new ActiveRoleSet { Id = 1 } });
