@@ -34,9 +34,10 @@ namespace RoleSettingApp.ViewModels
 
         private readonly IStore<RoleSettingApp.Models.States.State> _store;
         /// <summary>
-        /// Both subscriptions are disposed in OnDialogClosed.
+        /// All subscriptions are disposed in OnDialogClosed.
         /// </summary>
         private readonly IDisposable _isSettingEditingUnsubscriber;
+        private readonly IDisposable _statusUnsubscriber;
         private readonly IDisposable _camerasUnsubscriber;
         private readonly IDialogService _dialogService;
 
@@ -129,7 +130,7 @@ namespace RoleSettingApp.ViewModels
                 InfoStateCameraChanged(state.DeviceState.OverheadCameras);
             });
             // Refreshes every slot's connection text when the machine status changes.
-            _store.DistinctUntilChanged(state => state.McoState.Status).Subscribe(state =>
+            _statusUnsubscriber = _store.DistinctUntilChanged(state => state.McoState.Status).Subscribe(state =>
             {
                 UpdateStatus(state.McoState.Status);
             });
@@ -147,6 +148,7 @@ namespace RoleSettingApp.ViewModels
         {
             _isSettingEditingUnsubscriber.Dispose();
             _camerasUnsubscriber.Dispose();
+            _statusUnsubscriber.Dispose();
         }
         public void OnDialogOpened(IDialogParameters parameters) { }
 
