@@ -3,7 +3,7 @@
  * slider value to a defined HeadVerticalOffset member for display. UpdateItem loads the stored
  * enum, or the follower default, as a number into the raw slider value, then derives the snapped
  * state and its text. During a drag, the changing command repeats only that snapping. The changed
- * command truncates the raw slider value, converts it to a defined member or the default, and
+ * command snaps the raw slider value, converts it to a defined member or the default, and
  * dispatches it for the current role ID. Both commands are enabled only while CanDetailChange is
  * true.
  */
@@ -210,12 +210,13 @@ public class RoleDetailFollowerHeadVerticalOffsetViewModel : RoleDetailSettingsI
     /// </summary>
     private void ChangeFollowerHeadVerticalOffset()
     {
-        // Converts the truncated raw slider value, not the snapped state; e.g. a raw 3.9 becomes 3
-        // and is sent as is only if 3 is a member value.
+        // Converts the snapped state derived from the raw slider value, so the stored member
+        // matches the one shown.
+        UpdateCurrentFollowerHeadVerticalOffsetState();
         DispatchAction(new RoleDetailFollowHeadVerticalOffsetChangedActions
         {
             Id = CurrentRoleId,
-            Value = ConvertHeadVerticalOffset((int)this.CurrentFollowerHeadVerticalOffset)
+            Value = ConvertHeadVerticalOffset((int)this.CurrentFollowerHeadVerticalOffsetState)
         });
     }
 
