@@ -38,7 +38,7 @@ namespace RoleSettingApp.ViewModels
             // no match, FirstOrDefault gives 0.
             return roleSetList
                 .Where(rs => rs.Id == roleSetId && rs.RoleDiagram.Any(rd => rd.Follower != null && rd.Follower.Contains(follower)))
-                .Select(rs => rs.RoleDiagram.Single(rd => rd.Follower.Contains(follower)).Leader)
+                .Select(rs => rs.RoleDiagram.Single(rd => rd.Follower != null && rd.Follower.Contains(follower)).Leader)
                 .FirstOrDefault();
         }
 
