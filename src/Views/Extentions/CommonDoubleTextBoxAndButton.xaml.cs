@@ -29,7 +29,7 @@ namespace RoleSettingApp.Views.Extentions
         {
             InitializeComponent();
 
-            this._displayValue = string.Empty;
+            this._displayValue = this.CurrentValue;
 
             // 初期状態でのボタンの無効化チェック
             this.Loaded += (s, e) =>
@@ -201,7 +201,7 @@ namespace RoleSettingApp.Views.Extentions
         /// </summary>
         private static double TruncateDouble(double value)
         {
-            double truncatedValue = Math.Floor(Math.Abs(value) * 100) / 100;
+            double truncatedValue = Math.Floor(double.Parse((Math.Abs(value) * 100).ToString("G15"))) / 100;
             return value < 0 ? -truncatedValue : truncatedValue;
         }
 
