@@ -203,7 +203,7 @@ namespace RoleSettingApp.Views.Extentions
             // Setting CurrentValue first runs OnCurrentValueChanged, so the buttons and warning
             // are refreshed before the command receives the new value.
             CurrentValue = currentIntValue.ToString();
-            ValueChangedCommand.Execute(CurrentValue);
+            ValueChangedCommand?.Execute(CurrentValue);
         }
         private void MinusButton_Click(object sender, RoutedEventArgs e)
         {
@@ -217,7 +217,7 @@ namespace RoleSettingApp.Views.Extentions
                 currentIntValue = MinValue;
             }
             CurrentValue = currentIntValue.ToString();
-            ValueChangedCommand.Execute(CurrentValue);
+            ValueChangedCommand?.Execute(CurrentValue);
         }
 
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
