@@ -68,7 +68,7 @@ namespace RoleSettingApp.Views.Extentions
                 {
                     // Seeds the buffer so focusing and leaving the box without typing recommits
                     // the current value, e.g. CurrentValue 12.6 gives "13".
-                    this._displayValue = ((int)Math.Round(cv)).ToString();
+                    this._displayValue = ((int)Math.Round(cv, MidpointRounding.AwayFromZero)).ToString();
                 }
             };
 
@@ -468,7 +468,7 @@ namespace RoleSettingApp.Views.Extentions
                     // TextChanged, which writes the buffer as well.
                     if (double.TryParse(e.NewValue?.ToString(), out double newVal))
                     {
-                        control._displayValue = ((int)Math.Round(newVal)).ToString();
+                        control._displayValue = ((int)Math.Round(newVal, MidpointRounding.AwayFromZero)).ToString();
                     }
                 }
             }
@@ -725,14 +725,17 @@ namespace RoleSettingApp.Views.Extentions
                     ? this.CertainRangeMinValue
                     : this.MinValue;
 
-                CurrentValue = Math.Clamp(newValue, minForClamp, this.MaxValue);
+                double clampedValue = Math.Clamp(newValue, minForClamp, this.MaxValue);
+                CurrentValue = clampedValue;
                 // Reading CurrentValue back, not the clamped number, picks up any snapping
                 // Slider_ValueChanging applied while the assignment reached the sliders.
                 string displayText = this.CurrentValue.ToString("0");
                 this.CurrentValueTextBox.Text = displayText;
                 this._displayValue = displayText;
 
-                if (this.ValueChangedCommand != null && this.ValueChangedCommand.CanExecute())
+                // A snapped value was already committed by Slider_ValueChanging.
+                if (Math.Abs(this.CurrentValue - clampedValue) <= SNAPEPSILON
+                    && this.ValueChangedCommand != null && this.ValueChangedCommand.CanExecute())
                 {
                     this.ValueChangedCommand.Execute();
                 }
