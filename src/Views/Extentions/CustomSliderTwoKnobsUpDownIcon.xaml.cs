@@ -1,8 +1,8 @@
 /*
  * Implements a two-knob range slider: two thumbs on a canvas pick LowerValue and UpperValue
  * between MinValue and MaxValue, kept in order and snapped to a tick step. Changes from bindings,
- * range edits and drags all pass through property callbacks that coerce the value and then
- * recompute thumb positions, so the drag handlers only turn pixels into a value and assign it.
+ * range edits and drags all pass through property callbacks that queue a coercion of the values
+ * and recompute thumb positions, so the drag handlers only turn pixels into a value and assign it.
  * Positioning needs a laid-out canvas, so it also runs on Loaded and whenever the canvas changes
  * size. Each positioning pass also publishes the thumb centres in main-window coordinates. Each
  * knob's state object reaches its icon through a wrapper set as the icon's DataContext. Bound
@@ -13,6 +13,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
 
 namespace RoleSettingApp.Views.Extentions
 {
@@ -44,6 +45,11 @@ namespace RoleSettingApp.Views.Extentions
         /// Same role as the lower wrapper, for the upper icon.
         /// </summary>
         private IconStateWrapper _upperIconWrapper;
+
+        /// <summary>
+        /// Set while a coercion pass is queued, so several property changes in one pass share it.
+        /// </summary>
+        private bool _coercionPending;
 
         public static readonly DependencyProperty CanCurrentValueChangeProperty =
             DependencyProperty.Register("CanCurrentValueChange", typeof(bool), typeof(CustomSliderTwoKnobsUpDownIcon),
@@ -422,29 +428,28 @@ namespace RoleSettingApp.Views.Extentions
         }
 
         /// <summary>
-        /// Re-coerces both values against the new range, lower first, so the upper floor compares
-        /// with the already corrected lower value.
+        /// Queues a re-coercion of both values against the new range, lower first, so the upper
+        /// floor compares with the already corrected lower value.
         /// </summary>
         private static void OnRangePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is CustomSliderTwoKnobsUpDownIcon customSliderTwoKnobsUpDownIcon)
             {
-                customSliderTwoKnobsUpDownIcon.CoerceLowerValue();
-                customSliderTwoKnobsUpDownIcon.CoerceUpperValue();
+                customSliderTwoKnobsUpDownIcon.ScheduleCoercion();
                 customSliderTwoKnobsUpDownIcon.UpdateThumbPositions();
             }
         }
 
         /// <summary>
-        /// Runs for every LowerValue change, from bindings and drags alike; CoerceLowerValue may
-        /// set the property again, which re-enters here once and then settles because the value no
-        /// longer moves.
+        /// Runs for every LowerValue change, from bindings and drags alike; the queued coercion
+        /// runs once pending bindings have settled, and may set the property again, which re-enters
+        /// here once and then settles because the value no longer moves.
         /// </summary>
         private static void OnLowerValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is CustomSliderTwoKnobsUpDownIcon customSliderTwoKnobsUpDownIcon)
             {
-                customSliderTwoKnobsUpDownIcon.CoerceLowerValue();
+                customSliderTwoKnobsUpDownIcon.ScheduleCoercion();
                 customSliderTwoKnobsUpDownIcon.UpdateThumbPositions();
             }
         }
@@ -453,7 +458,7 @@ namespace RoleSettingApp.Views.Extentions
         {
             if (d is CustomSliderTwoKnobsUpDownIcon customSliderTwoKnobsUpDownIcon)
             {
-                customSliderTwoKnobsUpDownIcon.CoerceUpperValue();
+                customSliderTwoKnobsUpDownIcon.ScheduleCoercion();
                 customSliderTwoKnobsUpDownIcon.UpdateThumbPositions();
             }
         }
@@ -486,6 +491,26 @@ namespace RoleSettingApp.Views.Extentions
         {
             UpdateThumbPositions();
             UpdateIconDataContexts();
+        }
+
+        /// <summary>
+        /// Queues one coercion of both values after the bindings of the current pass have been
+        /// applied, so values are compared with the final range and partner value.
+        /// </summary>
+        private void ScheduleCoercion()
+        {
+            if (_coercionPending)
+            {
+                return;
+            }
+            _coercionPending = true;
+            Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
+            {
+                _coercionPending = false;
+                CoerceLowerValue();
+                CoerceUpperValue();
+                UpdateThumbPositions();
+            }));
         }
 
         private void UpdateIconDataContexts()
@@ -554,7 +579,7 @@ namespace RoleSettingApp.Views.Extentions
             double value = LowerValue;
             value = Math.Max(MinValue, Math.Min(MaxValue, value));
             value = SnapToTick(value);
-            value = Math.Min(value, UpperValue);
+            value = Math.Min(value, Math.Max(UpperValue, MinValue));
             // Writing only on a real difference keeps the re-entrant value callback from looping;
             // SetCurrentValue changes the value without replacing a binding on the property.
             if (Math.Abs(value - LowerValue) > 1E-10)
@@ -610,8 +635,8 @@ namespace RoleSettingApp.Views.Extentions
             num3 = Math.Max(MinValue, Math.Min(num3, UpperValue));
             LowerValue = num3;
             UpdateThumbPositions();
-            // Fires on every delta, after the callbacks have already coerced the value and moved
-            // the thumbs.
+            // Fires on every delta, after the callbacks have queued the coercion and moved the
+            // thumbs.
             if (ValueChangingCommand?.CanExecute() ?? false)
             {
                 ValueChangingCommand.Execute();
