@@ -38,8 +38,8 @@ namespace RoleSettingApp.Views.Extentions
         public const double EPSILON = 1e-10;
         public static readonly DependencyProperty CanCurrentValueChangeProperty = DependencyProperty.Register(nameof(CanCurrentValueChange), typeof(bool), typeof(CustomSliderTwoKnobsUpDownIconDisable), new FrameworkPropertyMetadata(true));
         /// <summary>
-        /// MinValue and MaxValue both default to 0, so until a real range is set every value
-        /// coerces to 0 and the thumbs are not positioned.
+        /// MinValue and MaxValue both default to 0, so until a real range is set values are left
+        /// as they are and the thumbs are not positioned.
         /// </summary>
         public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(nameof(MinValue), typeof(double), typeof(CustomSliderTwoKnobsUpDownIconDisable), new FrameworkPropertyMetadata(0.0, new PropertyChangedCallback(OnRangePropertyChanged)));
         public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register(nameof(MaxValue), typeof(double), typeof(CustomSliderTwoKnobsUpDownIconDisable), new FrameworkPropertyMetadata(0.0, new PropertyChangedCallback(OnRangePropertyChanged)));
@@ -384,8 +384,8 @@ namespace RoleSettingApp.Views.Extentions
             var coercedValue = LowerValue;
             coercedValue = Math.Max(MinValue, Math.Min(MaxValue, coercedValue));
             coercedValue = SnapToTick(coercedValue);
-            coercedValue = Math.Min(coercedValue, UpperValue);
-            if (Math.Abs(coercedValue - LowerValue) > EPSILON)
+            coercedValue = Math.Min(coercedValue, Math.Max(MinValue, UpperValue));
+            if (MaxValue - MinValue > EPSILON && Math.Abs(coercedValue - LowerValue) > EPSILON)
             {
                 // SetCurrentValue changes the effective value without replacing a binding or local
                 // value on the property, so a bound source keeps its binding.
@@ -403,7 +403,7 @@ namespace RoleSettingApp.Views.Extentions
             coercedValue = Math.Max(MinValue, Math.Min(MaxValue, coercedValue));
             coercedValue = SnapToTick(coercedValue);
             coercedValue = Math.Max(coercedValue, LowerValue);
-            if (Math.Abs(coercedValue - UpperValue) > EPSILON)
+            if (MaxValue - MinValue > EPSILON && Math.Abs(coercedValue - UpperValue) > EPSILON)
             {
                 SetCurrentValue(UpperValueProperty, coercedValue);
             }
