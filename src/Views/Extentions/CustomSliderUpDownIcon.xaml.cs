@@ -559,20 +559,21 @@ namespace RoleSettingApp.Views.Extentions
         {
             if (MaxValue > CurrentValue)
             {
-                CurrentValue += TicksValue;
+                CurrentValue = Math.Min(CurrentValue + TicksValue, MaxValue);
                 ValueChangedCommand?.Execute();
             }
         }
 
         /// <summary>
-        /// The guard compares with MinValue even while the overlay is visible; in that case
-        /// UpdateButtonStates already disables the button at CertainRangeMinValue.
+        /// The guard and the clamp use CertainRangeMinValue while the overlay is visible and
+        /// MinValue otherwise, matching UpdateButtonStates.
         /// </summary>
         private void MinusButton_Click(object sender, RoutedEventArgs e)
         {
-            if (MinValue < CurrentValue)
+            double lowerBound = CertainRangeSliderVisible ? CertainRangeMinValue : MinValue;
+            if (lowerBound < CurrentValue)
             {
-                CurrentValue -= TicksValue;
+                CurrentValue = Math.Max(CurrentValue - TicksValue, lowerBound);
                 ValueChangedCommand?.Execute();
             }
         }
