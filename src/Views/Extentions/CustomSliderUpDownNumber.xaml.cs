@@ -207,6 +207,12 @@ namespace RoleSettingApp.Views.Extentions
         }
 
         /// <summary>
+        /// Set while a plus or minus click moves CurrentValue, so the bound Slider's change is not
+        /// reported a second time.
+        /// </summary>
+        private bool _isStepping;
+
+        /// <summary>
         /// Adds TicksValue only while CurrentValue is below MaxValue and then signals a final value
         /// without checking CanExecute. Example: MaxValue 10, TicksValue 3, CurrentValue 5 gives 8,
         /// and plus stays enabled. With TicksValue at 0, the value stays put but the command still
@@ -218,7 +224,9 @@ namespace RoleSettingApp.Views.Extentions
             {
                 // The assignment runs OnCurrentValueChanged and moves the bound Slider before the
                 // owner is notified.
-                CurrentValue += TicksValue;
+                _isStepping = true;
+                CurrentValue = System.Math.Min(CurrentValue + TicksValue, MaxValue);
+                _isStepping = false;
                 ValueChangedCommand?.Execute();
             }
         }
@@ -231,7 +239,9 @@ namespace RoleSettingApp.Views.Extentions
         {
             if (MinValue < CurrentValue)
             {
-                CurrentValue -= TicksValue;
+                _isStepping = true;
+                CurrentValue = System.Math.Max(CurrentValue - TicksValue, MinValue);
+                _isStepping = false;
                 ValueChangedCommand?.Execute();
             }
         }
@@ -262,8 +272,9 @@ namespace RoleSettingApp.Views.Extentions
             {
                 // Mouse capture inside the Slider means a thumb drag or a held track button is in
                 // progress, so the final notice is left to Slider_MouseLeftButtonUp. Keyboard
-                // steps and binding-driven changes have no capture and count as final immediately.
-                if(!slider.IsMouseCaptureWithin)
+                // steps and binding-driven changes have no capture and count as final immediately,
+                // except plus and minus steps, whose click handlers send their own notice.
+                if(!slider.IsMouseCaptureWithin && !_isStepping)
                 {
                     if (ValueChangedCommand?.CanExecute() ?? false)
                         ValueChangedCommand.Execute();
