@@ -140,8 +140,8 @@ namespace RoleSettingApp.Views
                 e.PropertyName == nameof(ViewModels.RoleDetailFollowerTargetSizeRangeViewModel.LinkedFollowerTargetSizeRangeLowerValue))
             {
                 _retryCount = 0;
-                // A value change redraws synchronously.
-                UpdateArrows();
+                // A value change is queued at Render priority so thumb positions are read after layout.
+                Dispatcher.InvokeAsync(UpdateArrows, DispatcherPriority.Render);
             }
         }
         // 初始化
