@@ -139,7 +139,7 @@ namespace RoleSettingApp.Models.Reducers
             }
             else if (roleSet != null)
             {
-                // RelationshipsDiagramの更新 #2338
+                // RelationshipsDiagramの更新
                 var relationshipsDiagram = roleSet.RelationshipsDiagram;
                 // Every existing link for this camera takes the new role ID, including 0, which
                 // marks the link for removal below.
@@ -158,7 +158,7 @@ namespace RoleSettingApp.Models.Reducers
                     relationshipsDiagram.Add(new Relationship { VirtualCameraId = virtualCameraId, RoleId = roleId });
                 }
 
-                // #2338 VirtualCameraId順にOrderBy。かつ、VirtualCameraIdまたはRoleIdが0のデータを削除する
+                // VirtualCameraId順にOrderBy。かつ、VirtualCameraIdまたはRoleIdが0のデータを削除する
                 roleSet.RelationshipsDiagram =
                     relationshipsDiagram.OrderBy(rd => rd.VirtualCameraId).ToList();
                 // After sorting by camera ID, links with a 0 camera or role ID are dropped. The
@@ -215,7 +215,7 @@ namespace RoleSettingApp.Models.Reducers
             }
             else
             {
-                // RoleDiagramの更新 #2338
+                // RoleDiagramの更新
                 var roleDiagram = roleSet.RoleDiagram;
                 // Each group first loses this follower, then the group whose leader matches gains
                 // it, so the follower moves between leaders. A non-positive leader only removes it
@@ -247,9 +247,9 @@ namespace RoleSettingApp.Models.Reducers
                     roleDiagram.Add(new RoleGroup { Leader = leader, Follower = { follower } });
                 }
 
-                // #2338 Leader順にOrderBy
+                // Leader順にOrderBy
                 roleSet.RoleDiagram = roleDiagram.OrderBy(rd => rd.Leader).ToList();
-                // #2379 Followerが空のRoleGroupはroleDiagramから削除する
+                // Followerが空のRoleGroupはroleDiagramから削除する
                 roleSet.RoleDiagram.Where(rd => rd.Follower.Count == 0)
                     .ToList()
                     .ForEach(rd => roleSet.RoleDiagram.Remove(rd));
@@ -349,7 +349,7 @@ namespace RoleSettingApp.Models.Reducers
         /// <returns>変更後のステート。</returns>
         private RoleSetSettingState ReduceRolePost(RoleSetSettingState current, int roleId, int leader)
         {
-            // #2150 RoleConflict Active時に、post操作を完了、取り消しできない問題
+            // RoleConflict Active時に、post操作を完了、取り消しできない問題
             // リーダーが指定されている場合のみ処理
             if (leader > 0)
             {
