@@ -27,37 +27,37 @@ public class TextBlockToolTipBehavior : Behavior<TextBlock>
 
     private void ApplyToolTip(object sender, SizeChangedEventArgs e)
     {
-        var parent = (TextBlock)sender;
+        var textBlock = (TextBlock)sender;
 
         // Measures the unwrapped width of Text in the block's own font settings so it can be
         // compared with the width actually laid out.
         var formattedText = new FormattedText(
-            parent.Text,
+            textBlock.Text,
             CultureInfo.CurrentCulture,
             FlowDirection.LeftToRight,
             new Typeface(
-                parent.FontFamily,
-                parent.FontStyle,
-                parent.FontWeight,
-                parent.FontStretch),
-            parent.FontSize,
-            parent.Foreground,
+                textBlock.FontFamily,
+                textBlock.FontStyle,
+                textBlock.FontWeight,
+                textBlock.FontStretch),
+            textBlock.FontSize,
+            textBlock.Foreground,
             0);
 
         // Wider text gets a new tooltip TextBlock with the same Text; otherwise any earlier
         // tooltip is removed.
-        if (parent.ActualWidth < formattedText.Width)
+        if (textBlock.ActualWidth < formattedText.Width)
         {
-            var tt = new TextBlock
+            var toolTip = new TextBlock
             {
-                Text = parent.Text
+                Text = textBlock.Text
             };
 
-            parent.ToolTip = tt;
+            textBlock.ToolTip = toolTip;
         }
         else
         {
-            parent.ToolTip = null;
+            textBlock.ToolTip = null;
         }
     }
 }

@@ -211,14 +211,14 @@ namespace RoleSettingApp.Views.Extentions
         /// </summary>
         private static void OnCurrentValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is CommonDoubleTextBoxAndButton pd)
+            if (d is CommonDoubleTextBoxAndButton control)
             {
-                pd.UpdateButtonStates();
-                pd.CanUseValue();
+                control.UpdateButtonStates();
+                control.CanUseValue();
 
                 if (double.TryParse(e.NewValue?.ToString(), out double value))
                 {
-                    pd._displayValue = value.ToString();
+                    control._displayValue = value.ToString();
                 }
             }
         }

@@ -254,7 +254,7 @@ namespace RoleSettingApp.Views.Extentions
 
         private void TextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (sender is TextBox textBox2)
+            if (sender is TextBox textBox)
             {
                 // Clamps the remembered number, not the box text: with MinValue 0 and MaxValue
                 // 100, a remembered "150" becomes "100". Math.Clamp throws if MinValue exceeds

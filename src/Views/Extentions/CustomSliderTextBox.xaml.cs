@@ -576,7 +576,7 @@ namespace RoleSettingApp.Views.Extentions
             double certainRangeWidth = this.MaxValue - this.CertainRangeMinValue;
 
             // スライダー全体のMinから範囲スライダーのMinまでの距離
-            double marginLeft = ((CertainRangeMinValue - MinValue) * pixelsPerUnit) + 8 - tickOffset + 0.8;//便宜上 + 0.8を足している
+            double marginLeft = ((CertainRangeMinValue - MinValue) * pixelsPerUnit) + LEFTPADDING - tickOffset + 0.8;//便宜上 + 0.8を足している
             double sliderWidthRangeWidth = certainRangeWidth * pixelsPerUnit + SLIDERSIDEMARGIN;
 
             this.CertainRangeSliderMargin = new Thickness(marginLeft, 0, 0, 0);

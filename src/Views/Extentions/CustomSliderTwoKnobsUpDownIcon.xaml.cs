@@ -557,16 +557,16 @@ namespace RoleSettingApp.Views.Extentions
         /// </summary>
         private double SnapToTick(double value)
         {
-            double num = ((TicksValue > 0.0) ? TicksValue : TickFrequency);
-            if (num <= 0.0)
+            double step = ((TicksValue > 0.0) ? TicksValue : TickFrequency);
+            if (step <= 0.0)
             {
                 return value;
             }
-            double num2 = Math.Round((value - MinValue) / num);
-            double num3 = MinValue + num2 * num;
+            double stepCount = Math.Round((value - MinValue) / step);
+            double snappedValue = MinValue + stepCount * step;
             // The clamp is needed because rounding can step past MaxValue: Max 95, step 10, value
             // 95 gives round(9.5) = 10, so 100, which is returned as 95.
-            return Math.Max(MinValue, Math.Min(MaxValue, num3));
+            return Math.Max(MinValue, Math.Min(MaxValue, snappedValue));
         }
 
         /// <summary>
@@ -582,7 +582,7 @@ namespace RoleSettingApp.Views.Extentions
             value = Math.Min(value, Math.Max(UpperValue, MinValue));
             // Writing only on a real difference keeps the re-entrant value callback from looping;
             // SetCurrentValue changes the value without replacing a binding on the property.
-            if (Math.Abs(value - LowerValue) > 1E-10)
+            if (Math.Abs(value - LowerValue) > EPSILON)
             {
                 SetCurrentValue(LowerValueProperty, value);
             }
@@ -598,7 +598,7 @@ namespace RoleSettingApp.Views.Extentions
             value = Math.Max(MinValue, Math.Min(MaxValue, value));
             value = SnapToTick(value);
             value = Math.Max(value, LowerValue);
-            if (Math.Abs(value - UpperValue) > 1E-10)
+            if (Math.Abs(value - UpperValue) > EPSILON)
             {
                 SetCurrentValue(UpperValueProperty, value);
             }
@@ -625,15 +625,15 @@ namespace RoleSettingApp.Views.Extentions
             {
                 return;
             }
-            double num = MaxValue - MinValue;
-            if (num <= 0.0)
+            double range = MaxValue - MinValue;
+            if (range <= 0.0)
             {
                 return;
             }
-            double num2 = e.HorizontalChange * num / SliderCanvas.ActualWidth;
-            double num3 = LowerValue + num2;
-            num3 = Math.Max(MinValue, Math.Min(num3, UpperValue));
-            LowerValue = num3;
+            double valueChange = e.HorizontalChange * range / SliderCanvas.ActualWidth;
+            double newValue = LowerValue + valueChange;
+            newValue = Math.Max(MinValue, Math.Min(newValue, UpperValue));
+            LowerValue = newValue;
             UpdateThumbPositions();
             // Fires on every delta, after the callbacks have queued the coercion and moved the
             // thumbs.
@@ -678,15 +678,15 @@ namespace RoleSettingApp.Views.Extentions
             {
                 return;
             }
-            double num = MaxValue - MinValue;
-            if (num <= 0.0)
+            double range = MaxValue - MinValue;
+            if (range <= 0.0)
             {
                 return;
             }
-            double num2 = e.HorizontalChange * num / SliderCanvas.ActualWidth;
-            double num3 = UpperValue + num2;
-            num3 = Math.Max(LowerValue, Math.Min(num3, MaxValue));
-            UpperValue = num3;
+            double valueChange = e.HorizontalChange * range / SliderCanvas.ActualWidth;
+            double newValue = UpperValue + valueChange;
+            newValue = Math.Max(LowerValue, Math.Min(newValue, MaxValue));
+            UpperValue = newValue;
             UpdateThumbPositions();
             if (ValueChangingCommand?.CanExecute() ?? false)
             {
@@ -730,17 +730,17 @@ namespace RoleSettingApp.Views.Extentions
             {
                 return;
             }
-            double num = MaxValue - MinValue;
+            double range = MaxValue - MinValue;
             // A zero range would divide by zero, so the thumbs stay where they were.
-            if (Math.Abs(num) < 1E-10)
+            if (Math.Abs(range) < EPSILON)
             {
                 return;
             }
-            double num2 = actualWidth - 16.0;
-            double num3 = 8.0 + (LowerValue - MinValue) / num * num2 - 8.0;
-            double num4 = 8.0 + (UpperValue - MinValue) / num * num2 - 8.0;
-            Canvas.SetLeft(LowerThumb, num3);
-            Canvas.SetLeft(UpperThumb, num4);
+            double trackWidth = actualWidth - THUMBWIDTH;
+            double lowerLeft = SLIDERMARGIN + (LowerValue - MinValue) / range * trackWidth - SLIDERMARGIN;
+            double upperLeft = SLIDERMARGIN + (UpperValue - MinValue) / range * trackWidth - SLIDERMARGIN;
+            Canvas.SetLeft(LowerThumb, lowerLeft);
+            Canvas.SetLeft(UpperThumb, upperLeft);
             // When the knobs coincide at an end, the one that can still move goes on top. At
             // MaxValue only the lower knob can move (left), and at MinValue only the upper knob
             // can move (right). Between the ends the current order is kept.
@@ -776,13 +776,13 @@ namespace RoleSettingApp.Views.Extentions
             // values as they were.
             try
             {
-                double left = Canvas.GetLeft(LowerThumb);
-                double left2 = Canvas.GetLeft(UpperThumb);
-                double num = left + 8.0;
-                double num2 = left2 + 8.0;
+                double lowerLeft = Canvas.GetLeft(LowerThumb);
+                double upperLeft = Canvas.GetLeft(UpperThumb);
+                double lowerCentre = lowerLeft + SLIDERMARGIN;
+                double upperCentre = upperLeft + SLIDERMARGIN;
 
-                Point point = SliderCanvas.TransformToAncestor(Application.Current.MainWindow).Transform(new Point(num, 0.0));
-                Point point2 = SliderCanvas.TransformToAncestor(Application.Current.MainWindow).Transform(new Point(num2, 0.0));
+                Point point = SliderCanvas.TransformToAncestor(Application.Current.MainWindow).Transform(new Point(lowerCentre, 0.0));
+                Point point2 = SliderCanvas.TransformToAncestor(Application.Current.MainWindow).Transform(new Point(upperCentre, 0.0));
                 
                 LowerThumbX = point.X;
                 UpperThumbX = point2.X;

@@ -519,7 +519,7 @@ namespace RoleSettingApp.Views.Extentions
 
             // The width without side margins is the track length; dividing it by the value range
             // gives pixels per value unit.
-            double frequency = baseSliderWidth - SLIDERSIDEMARGIN;
+            double trackLength = baseSliderWidth - SLIDERSIDEMARGIN;
             double totalValueRange = MaxValue - MinValue;
 
             // A zero or inverted range leaves the previous margin and width in place instead of
@@ -529,7 +529,7 @@ namespace RoleSettingApp.Views.Extentions
                 return;
             }
 
-            double ratio = frequency / totalValueRange;
+            double ratio = trackLength / totalValueRange;
             double tickFrequencyLeftMargin = TickFrequency * ratio;
 
             // Writing the property here reruns OnSliderSizePropertiesChanged, which recomputes
