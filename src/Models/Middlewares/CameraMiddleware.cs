@@ -817,8 +817,7 @@ namespace RoleSettingApp.Models.Middlewares
                             macAddress,
                             this._context);
 
-                        InfoConnectionResult iResult = new();
-                        iResult = await GetInfoParamsWithSessionAsync(ccu);
+                        InfoConnectionResult iResult = await GetInfoParamsWithSessionAsync(ccu);
 
                         //InfoAcuired, verifyAdminAccess の両方を通ったかどうか
                         var confirmedAccess = iResult.Acquired;
@@ -941,18 +940,17 @@ namespace RoleSettingApp.Models.Middlewares
         /// posted on success. With no protocol but a known camera, a full TryConnect is awaited.
         /// With neither, only the two running-state posts happen.
         /// </summary>
-        private async Task ExecuteReconnect(Dispatcher next, int deviceId, string macAddresses, Models.States.Camera camera, bool isOverheadCam, bool needOpenSession = true, bool needCloseSession = true)
+        private async Task ExecuteReconnect(Dispatcher next, int deviceId, string macAddress, Models.States.Camera camera, bool isOverheadCam, bool needOpenSession = true, bool needCloseSession = true)
         {
             this._context.Post(_ =>
             {
                 next(new UpdateRunningStateByIdAction() { Id = deviceId, State = FunctionRunningState.Executing, IsOverheadCamea = isOverheadCam });
             }, null);
 
-            var protocol = this._cameraProtocolFactory.GetCameraProtocol(macAddresses);
+            var protocol = this._cameraProtocolFactory.GetCameraProtocol(macAddress);
             if (protocol != null)
             {
-                InfoConnectionResult iResult = new();
-                iResult = await GetInfoParamsWithSessionAsync(protocol, needOpenSession, needCloseSession);
+                InfoConnectionResult iResult = await GetInfoParamsWithSessionAsync(protocol, needOpenSession, needCloseSession);
 
                 //InfoAcuired, verifyAdminAccess の両方を通ったかどうか
                 var confirmedAccess = iResult.Acquired;

@@ -117,8 +117,7 @@ namespace RoleSettingApp.Models.Middlewares
 
             if (modify?.Count > 0)
             {
-                var result = await ebp.SendCameras(modify);
-                postSuccessResult = result;
+                postSuccessResult = await ebp.SendCameras(modify);
             }
 
             var deleteResults = new List<ControlResult>();
@@ -128,8 +127,7 @@ namespace RoleSettingApp.Models.Middlewares
             {
                 if (postSuccessResult.IsSuccess)
                 {
-                    var results = await MiddlewareUtils.DeleteUntilFailureAsync(remove, remove => ebp.DeleteCameras(remove));
-                    deleteResults = results;
+                    deleteResults = await MiddlewareUtils.DeleteUntilFailureAsync(remove, remove => ebp.DeleteCameras(remove));
                 }
                 else
                 {

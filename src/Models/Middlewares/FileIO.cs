@@ -531,12 +531,11 @@ namespace RoleSettingApp.Models.Middlewares
         /// <returns>システム設定</returns>
         private SystemConnection CreateConnectionSetting(SystemConnection connectionSetting)
         {
-            var systemConnection = new SystemConnection()
+            return new SystemConnection()
             {
                 Address = connectionSetting.Address,
                 PortNo = connectionSetting.PortNo,
             };
-            return systemConnection;
         }
 
         /// <summary>

@@ -510,12 +510,11 @@ public class FileMiddleware
     {
         // Only Id and AutoControl are carried over from a stored MCO camera; every other field
         // takes the McoCamera default.
-        var result = new McoCamera
+        return new McoCamera
         {
             Id = camera.Id,
             AutoControl = camera.AutoControl
         };
-        return result;
     }
 
     /// <summary>

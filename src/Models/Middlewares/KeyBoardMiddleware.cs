@@ -255,9 +255,9 @@ namespace RoleSettingApp.Models.Middlewares
                 {
                     // Either Win key moves the id into the second bank: Ctrl+Alt+Win+NumPad4 gives
                     // 4 + 10 = 14, and Ctrl+Alt+Win+0 gives 10 + 10 = 20.
-                    bool numPadRoleIdFlag = _pressedKeys.Contains(Keys.LWin) || _pressedKeys.Contains(Keys.RWin);
+                    bool isWinKeyPressed = _pressedKeys.Contains(Keys.LWin) || _pressedKeys.Contains(Keys.RWin);
                     int roleId = baseRoleSetId;
-                    if (numPadRoleIdFlag)
+                    if (isWinKeyPressed)
                     {
                         roleId = baseRoleSetId + 10;
                     }
@@ -357,11 +357,11 @@ namespace RoleSettingApp.Models.Middlewares
         // Behavioral: Handle role set key press using middleware
         private void HandleRoleSetKey(int roleSetId)
         {
-            int? pageNumberType = _store?.GetState().ApplicationState.CurrentMonitoringMenuPage;
+            int? pageNumber = _store?.GetState().ApplicationState.CurrentMonitoringMenuPage;
             McoState? mcoState = _store?.GetState().McoState;
 
             // Check if the pageNumber is valid
-            if (!pageNumberType.HasValue)
+            if (!pageNumber.HasValue)
             {
                 return; // Skip handling if pageNumber is invalid
             }
@@ -373,7 +373,7 @@ namespace RoleSettingApp.Models.Middlewares
             // gives (2 - 1) * 10 + 3 = 13, and key 0 on page 5 gives 4 * 10 + 10 = 50.
             _store?.Dispatch(new McoStartRequestedAction
             {
-                ActiveRoleSet = new ActiveRoleSet { Id = ((pageNumberType - 1) * 10) + roleSetId ?? 0 }
+                ActiveRoleSet = new ActiveRoleSet { Id = ((pageNumber - 1) * 10) + roleSetId ?? 0 }
             });
         }
 

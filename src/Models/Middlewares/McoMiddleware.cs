@@ -1337,12 +1337,12 @@ namespace RoleSettingApp.Models.Middlewares
                 && noTrackAreasRes.IsSuccess
                 && calibrationRes.IsSuccess;
 
-            SettingInformationFetchedAction w = null;
+            SettingInformationFetchedAction settingInformation = null;
             // Example: if GetRoles fails, isOk is false and null is returned, so a partly fetched
             // snapshot never reaches a comparison or the store.
             if (!token.IsCancellationRequested && isOk)
             {
-                w = new SettingInformationFetchedAction()
+                settingInformation = new SettingInformationFetchedAction()
                 {
                     Cameras = camerasRes.Value,
                     VirtualCameras = virtualCamerasRes.Value,
@@ -1359,7 +1359,7 @@ namespace RoleSettingApp.Models.Middlewares
                     }
                 };
             }
-            return w;
+            return settingInformation;
         }
 
         /// <summary>
@@ -1378,9 +1378,9 @@ namespace RoleSettingApp.Models.Middlewares
             }
             try
             {
-                SettingInformationFetchedAction statusWrapperTask = await FetchSettingInformationAsync(edgeBoxProtocol, token);
+                SettingInformationFetchedAction settingInformation = await FetchSettingInformationAsync(edgeBoxProtocol, token);
 
-                tcs.SetResult(statusWrapperTask);
+                tcs.SetResult(settingInformation);
             }
             catch (Exception e)
             {
@@ -1982,7 +1982,7 @@ namespace RoleSettingApp.Models.Middlewares
                 return;
             }
 
-            ControlResult pr = new ControlResult();
+            ControlResult pr;
             if (!isOverheadamera)
             {
                 pr = await edgeBoxProtocol.SendCameraMarkerPoint(cameraId, markerId);
@@ -2014,8 +2014,7 @@ namespace RoleSettingApp.Models.Middlewares
             }
 
             Logger.Info("Host:" + edgeBoxProtocol.Host + ", Start update Role params.");
-            ControlResult pr = new ControlResult();
-            pr = await edgeBoxProtocol.SendRoleParam(roleId, value);
+            ControlResult pr = await edgeBoxProtocol.SendRoleParam(roleId, value);
 
             _context.Post(_ =>
             {

@@ -277,10 +277,10 @@ namespace RoleSettingApp.Models.Middlewares
             {
                 // Null entries are skipped when cancelling, but Clear still removes them along
                 // with the rest.
-                foreach (var macAddress in this._videoTokenTable.Values.Where(v => v != null))
+                foreach (var cts in this._videoTokenTable.Values.Where(v => v != null))
                 {
-                    macAddress!.Cancel();
-                    macAddress.Dispose();
+                    cts!.Cancel();
+                    cts.Dispose();
                 }
 
                 this._videoTokenTable.Clear();

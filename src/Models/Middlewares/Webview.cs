@@ -1393,7 +1393,7 @@ namespace RoleSettingApp.Models.Middlewares
                     FollowTarget = ConvertTypeToString(item.FollowTarget, RoleSettingApp.Models.States.FollowTarget.None) ?? string.Empty,
                     FollowTargetOptions = CreateFollowTargetOptionsValue(item.FollowTargetOptions),
                     Zoom = ConvertTypeToString(item.Zoom, RoleSettingApp.Models.States.ZoomKind.None) ?? string.Empty,
-                    TargetSize = (int)item.TargetSize,
+                    TargetSize = item.TargetSize,
                     Composition = ConvertTypeToString(item.Composition, RoleSettingApp.Models.States.FollowerComposition.None) ?? string.Empty,
                     FaceDirection = item.FaceDirection is null ? null : new FaceDirectionValue
                     {

@@ -286,8 +286,7 @@ public class WebviewProtocol : CameraProtocol
             return result;
         }
 
-        var s = fr.GetString();
-        var kv = CameraProtocol.SplitLine(await s).Select(l =>
+        var kv = CameraProtocol.SplitLine(await fr.GetString()).Select(l =>
         {
             var pair = l.Split(new[] { ":=", "==" }, StringSplitOptions.None);
             // A line with neither separator makes pair[1] throw, and a repeated key makes
@@ -305,8 +304,7 @@ public class WebviewProtocol : CameraProtocol
         }
         else
         {
-            var sessionId = string.Empty;
-            kv.TryGetValue("s", out sessionId);
+            kv.TryGetValue("s", out var sessionId);
             result.SessionID = sessionId;
         }
 
@@ -334,8 +332,7 @@ public class WebviewProtocol : CameraProtocol
             return result;
         }
 
-        var s = fr.GetString();
-        var kv = CameraProtocol.SplitLine(await s).Select(l =>
+        var kv = CameraProtocol.SplitLine(await fr.GetString()).Select(l =>
         {
             var pair = l.Split(new[] { ":=", "==" }, StringSplitOptions.None);
             return new KeyValuePair<string, string>(pair[0], pair[1]);
@@ -460,8 +457,8 @@ public class WebviewProtocol : CameraProtocol
                 { "el", string.Join(",", configurationParams) },
             },
         };
-        var fromUrlString = ToUrlString(query, "admin");
-        if (fromUrlString == null)
+        var url = ToUrlString(query, "admin");
+        if (url == null)
         {
             // A null URL returns NotFound straight away, without a request, and with the timeout
             // flag set.
@@ -469,8 +466,8 @@ public class WebviewProtocol : CameraProtocol
         }
 
         var fr = token != null
-            ? await Http.Fetch(fromUrlString, token.Token)
-            : await Http.Fetch(fromUrlString);
+            ? await Http.Fetch(url, token.Token)
+            : await Http.Fetch(url);
         using (fr)
         {
             // The body is read and parsed by VbAdmin even when the fetch failed; IsSuccess in the
@@ -566,12 +563,11 @@ public class WebviewProtocol : CameraProtocol
         // run first.
         var url = ToUrlString(MonitorAlive.CreateMonitorAliveQuery(null), MonitorAlive.GetPath());
         using var fr = await Http.Fetch(url);
-        var webFetchResult = fr;
         return new MonitorResult
         {
             IsSuccess = fr.IsSuccess || fr.StatusCode == HttpStatusCode.Unauthorized,
-            IsSocketErrorConnectionReset = webFetchResult.IsSocketErrorConnectionReset,
-            SslPolicyErrors = webFetchResult.SslPolicyErrors
+            IsSocketErrorConnectionReset = fr.IsSocketErrorConnectionReset,
+            SslPolicyErrors = fr.SslPolicyErrors
         };
     }
 
@@ -870,10 +866,9 @@ public class WebviewProtocol : CameraProtocol
             return new HttpCommunication.FetchResult(new HttpResponseMessageDelegater(null, System.Net.Sockets.SocketError.Success), SslPolicyErrors.None);
         }
 
-        var fr = token != null
+        return token != null
             ? await Http.Fetch(url, token.Token)
             : await Http.Fetch(url);
-        return fr;
     }
 
     private async Task<HttpCommunication.FetchResult> SendCloseCgi(string sessionId)
