@@ -131,9 +131,7 @@ namespace RoleSettingApp.Common
             // Infinity out as strings, read-only members are skipped, and names and dictionary
             // keys become camelCase, so FrameRate is written as frameRate.
             var options = new JsonSerializerOptions { ReferenceHandler = ReferenceHandler.IgnoreCycles ,NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals, Converters = { new JsonNumberConverter() }, ReadCommentHandling = JsonCommentHandling.Skip, IgnoreReadOnlyFields = true, IgnoreReadOnlyProperties = true, WriteIndented= false,DictionaryKeyPolicy = JsonNamingPolicy.CamelCase, PropertyNamingPolicy = JsonNamingPolicy.CamelCase,PropertyNameCaseInsensitive = true};
-            var str = JsonSerializer.Serialize(target, options);
-
-            return str;
+            return JsonSerializer.Serialize(target, options);
         }
 
         /// <summary>

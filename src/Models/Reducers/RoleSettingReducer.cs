@@ -738,7 +738,7 @@ namespace RoleSettingApp.Models.Reducers
             // int, which truncates toward zero: "12.345" gives 1234 and "-7.5" gives -750. Null,
             // empty or non-numeric text gives 0. A value whose scaled result lies outside the int
             // range makes the cast throw OverflowException.
-            int num = decimal.TryParse(value, out decimal parsed) ? (int)(parsed * 100) : 0;
+            int parsedPanValue = decimal.TryParse(value, out decimal parsed) ? (int)(parsed * 100) : 0;
 
             // Only Pan is written. On a PtzPosition created here, Tilt and Zoom keep their
             // constructor values, not the ones PtzPosition.GetDefaultValue supplies when the post
@@ -747,7 +747,7 @@ namespace RoleSettingApp.Models.Reducers
             {
                 var roleTemp = new Role { Id = id };
                 var fix = roleTemp.Fix ?? (roleTemp.Fix = new PtzPosition());
-                fix.Pan = num;
+                fix.Pan = parsedPanValue;
                 list.Add(roleTemp);
                 current.RoleList = new List<Role>(list.OrderBy(r => r.Id));
             }
@@ -757,12 +757,12 @@ namespace RoleSettingApp.Models.Reducers
                 {
                     target.Fix = new PtzPosition
                     {
-                        Pan = num
+                        Pan = parsedPanValue
                     };
                 }
                 else
                 {
-                    target.Fix.Pan = num;
+                    target.Fix.Pan = parsedPanValue;
                 }
                 current.RoleList = new List<Role>(list);
             }
@@ -783,13 +783,13 @@ namespace RoleSettingApp.Models.Reducers
             var target = list.FirstOrDefault(r => r.Id == id);
             // Uses the same decimal-times-100 conversion as pan. For example, "0.01" gives 1, and
             // "0.005" gives 0 after truncation.
-            int num = decimal.TryParse(value, out decimal parsed) ? (int)(parsed * 100) : 0;
+            int parsedTiltValue = decimal.TryParse(value, out decimal parsed) ? (int)(parsed * 100) : 0;
 
             if (target == null)
             {
                 var roleTemp = new Role { Id = id };
                 var fix = roleTemp.Fix ?? (roleTemp.Fix = new PtzPosition());
-                fix.Tilt = num;
+                fix.Tilt = parsedTiltValue;
                 list.Add(roleTemp);
                 current.RoleList = new List<Role>(list.OrderBy(r => r.Id));
             }
@@ -799,12 +799,12 @@ namespace RoleSettingApp.Models.Reducers
                 {
                     target.Fix = new PtzPosition
                     {
-                        Tilt = num
+                        Tilt = parsedTiltValue
                     };
                 }
                 else
                 {
-                    target.Fix.Tilt = num;
+                    target.Fix.Tilt = parsedTiltValue;
                 }
                 current.RoleList = new List<Role>(list);
             }
@@ -823,7 +823,7 @@ namespace RoleSettingApp.Models.Reducers
         {
             var list = current.RoleList;
             var target = list.FirstOrDefault(r => r.Id == id);
-            int num = decimal.TryParse(value, out decimal parsed) ? (int)(parsed * 100) : 0;
+            int parsedZoomValue = decimal.TryParse(value, out decimal parsed) ? (int)(parsed * 100) : 0;
 
             // Zoom text uses the same conversion, so "3" becomes 300. Each of the three
             // single-axis handlers changes one axis and leaves the other two as stored.
@@ -831,7 +831,7 @@ namespace RoleSettingApp.Models.Reducers
             {
                 var roleTemp = new Role { Id = id };
                 var fix = roleTemp.Fix ?? (roleTemp.Fix = new PtzPosition());
-                fix.Zoom = num;
+                fix.Zoom = parsedZoomValue;
                 list.Add(roleTemp);
                 current.RoleList = new List<Role>(list.OrderBy(r => r.Id));
             }
@@ -841,12 +841,12 @@ namespace RoleSettingApp.Models.Reducers
                 {
                     target.Fix = new PtzPosition
                     {
-                        Zoom = num
+                        Zoom = parsedZoomValue
                     };
                 }
                 else
                 {
-                    target.Fix.Zoom = num;
+                    target.Fix.Zoom = parsedZoomValue;
                 }
                 current.RoleList = new List<Role>(list);
             }

@@ -285,7 +285,7 @@ namespace RoleSettingApp.Models.States
         /// </summary>
         public RoleSettingApp.Models.States.Camera DeepCopy()
         {
-            var camera = new RoleSettingApp.Models.States.Camera
+            return new RoleSettingApp.Models.States.Camera
             {
                 Id = Id,
                 DeviceType = DeviceType,
@@ -311,8 +311,6 @@ namespace RoleSettingApp.Models.States
                 TallyLampMode = TallyLampMode,
                 Crop = Crop
             };
-
-            return camera;
         }
     }
 

@@ -40,11 +40,11 @@ public class RoleSetSettingState
     /// </summary>
     public RoleSetSettingState(RoleSetSettingState? value)
     {
-        var value1 = value?.RoleSetList;
+        var roleSetList = value?.RoleSetList;
         var editingStartSetting = value?.EditingStartSetting;
         var editState = value?.EditState ?? EditState.Unedit;
         var applyRequest = value?.ApplyRequest ?? 0;
-        RoleSetList = value1;
+        RoleSetList = roleSetList;
         EditingStartSetting = editingStartSetting;
         EditState = editState;
         ApplyRequest = applyRequest;

@@ -35,11 +35,11 @@ public class RoleSettingState
     /// </summary>
     public RoleSettingState(RoleSettingState? value)
     {
-        var value1 = value?.RoleList;
+        var roleList = value?.RoleList;
         var editingStartSetting = value?.EditingStartSetting;
-        var value2 = value?.RoleSetId ?? 1;
-        RoleList = value1;
+        var roleSetId = value?.RoleSetId ?? 1;
+        RoleList = roleList;
         EditingStartSetting = editingStartSetting;
-        RoleSetId = value2;
+        RoleSetId = roleSetId;
     }
 }

@@ -38,13 +38,13 @@ public class VirtualCameraSettingState
     /// </summary>
     public VirtualCameraSettingState(VirtualCameraSettingState? value)
     {
-        var value2 = value?.VirtualCameraList;
+        var virtualCameraList = value?.VirtualCameraList;
         var editingStartSetting = value?.EditingStartSetting;
-        var value3 = value?.RoleSetId ?? 1;
-        var value4 = value?.ChangedCameraName ?? (0, string.Empty);
-        VirtualCameraList = value2;
+        var roleSetId = value?.RoleSetId ?? 1;
+        var changedCameraName = value?.ChangedCameraName ?? (0, string.Empty);
+        VirtualCameraList = virtualCameraList;
         EditingStartSetting = editingStartSetting;
-        RoleSetId = value3;
-        ChangedCameraName = value4;
+        RoleSetId = roleSetId;
+        ChangedCameraName = changedCameraName;
     }
 }
