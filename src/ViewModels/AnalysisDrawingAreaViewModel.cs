@@ -562,7 +562,7 @@ public class AnalysisDrawingAreaViewModel : BindableBase
         bool isTargetOfFollowedFree,
         bool isTargetOfFollowerNotAll)
     {
-        var fieldOfViewObjects = new List<Drawable>();
+        var detectionObjectObjects = new List<Drawable>();
 
         if (detectionObject.Position != null)
         {
@@ -592,12 +592,12 @@ public class AnalysisDrawingAreaViewModel : BindableBase
                             ? RolePost.FollowerNotAll
                             : RolePost.None;
                     detectionObjectObject.IsFollowerTarget = isTargetOfFollowedFree && isTargetOfFollowerNotAll;
-                    fieldOfViewObjects.Add(detectionObjectObject);
+                    detectionObjectObjects.Add(detectionObjectObject);
                 }
             }
         }
 
-        return fieldOfViewObjects;
+        return detectionObjectObjects;
     }
 
     /// <summary>
@@ -732,7 +732,7 @@ public class AnalysisDrawingAreaViewModel : BindableBase
         int objScale,
         Point point)
     {
-        var fieldOfViewObjects = new List<Drawable>();
+        var items = new List<Drawable>();
 
         var analysisDetectionObjectInformationList =
             AnalysisUtils.CreateAnalysisDetectionObjectInformationList(detectionObjects, targetObjects);
@@ -744,7 +744,7 @@ public class AnalysisDrawingAreaViewModel : BindableBase
                 .FindAll(x => x != null && detectionObjectInformation.CameraIds.Contains(x.Camera.Id));
             var isTargetOfFollowedFree = cameras?.Any(x => x.IsFreeCameraFollowed) == true;
             var isTargetOfFollowerNotAll = cameras?.Any(x => x.IsFollowerCameraNotAll) == true;
-            fieldOfViewObjects.AddRange(CreateDetectionObjectObject(objScale, point,
+            items.AddRange(CreateDetectionObjectObject(objScale, point,
                 detectionObjectInformation.DetectionObject, isTargetOfFollowedFree, isTargetOfFollowerNotAll));
 
             // A null camera list is replaced by an empty one so the loop below adds no lines.
@@ -753,13 +753,13 @@ public class AnalysisDrawingAreaViewModel : BindableBase
             {
                 if (camera.IsTargetLineDisplayed)
                 {
-                    fieldOfViewObjects.AddRange(CreateTargetLineObject(objScale, point, camera.Camera,
+                    items.AddRange(CreateTargetLineObject(objScale, point, camera.Camera,
                         detectionObjectInformation.DetectionObject, camera.RolePost));
                 }
             }
         }
 
-        return fieldOfViewObjects;
+        return items;
     }
 
     /// <summary>

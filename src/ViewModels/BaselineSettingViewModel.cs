@@ -53,38 +53,38 @@ public class BaselineSettingViewModel : BindableBase, IDisposable
 
         // Anonymous types compare by value, so DistinctUntilChanged passes only real changes of
         // BaselineDistance and ignores changes elsewhere in the state.
-        var store1 = _store
+        var baselineDistanceChanges = _store
             .Select(state => new
             {
                 // 基準値を保持
                 BaselineDistance = state.CalibrationSettingState.Calibration.BaselineDistance
             })
             .DistinctUntilChanged();
-        var s1 = store1
+        var baselineDistanceSubscription = baselineDistanceChanges
             .Subscribe(state => UpdateBaselineSetting(state.BaselineDistance));
         // _disposables is declared further down, but field initializers run before the constructor
         // body, so it is already constructed here.
-        _disposables.Add(s1);
+        _disposables.Add(baselineDistanceSubscription);
 
-        var store2 = _store
+        var floorMarkerIdChanges = _store
             .Select(state => new
             {
                 // フロアマーカーIDを保持
                 FloorMarkerId = state.CalibrationSettingState.Calibration.FloorMarkerId,
             })
             .DistinctUntilChanged();
-        var s2 = store2
+        var floorMarkerIdSubscription = floorMarkerIdChanges
             .Subscribe(state => UpdateFloorMarkerId(state.FloorMarkerId));
-        _disposables.Add(s2);
+        _disposables.Add(floorMarkerIdSubscription);
 
         // 初期表示はメーター単位の範囲
         var initProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
         DistanceRange = $"({initProfile.LandmarkDistanceMin:F2} - {initProfile.LandmarkDistanceMax:F2})";
-        var s3 = _store
+        var displayUnitSubscription = _store
             .Select(state => state.McoState.DisplayUnitSettings.DisplayUnit)
             .DistinctUntilChanged()
             .Subscribe(unit => DisplayUnit = unit);
-        _disposables.Add(s3);
+        _disposables.Add(displayUnitSubscription);
         // Called directly because the setter returns early when the store's unit equals the
         // field's starting value, and the slider bounds would otherwise never be computed.
         RefreshUnitDependentProperties();

@@ -185,15 +185,15 @@ namespace RoleSettingApp.ViewModels
         private void ChangeCameraSelected()
         {
             // Only the first checked row is used when several are checked.
-            var obj = CameraList.FirstOrDefault(c => c.IsSelected);
-            if (obj is null)
+            var selectedRow = CameraList.FirstOrDefault(c => c.IsSelected);
+            if (selectedRow is null)
             {
                 // 選択しているカメラがない（全てのチェックを外した）場合は、何もしない
                 return;
             }
 
             // A CameraNo that is not numeric dispatches nothing.
-            if (int.TryParse(obj.CameraNo, out int cameraNo))
+            if (int.TryParse(selectedRow.CameraNo, out int cameraNo))
             {
                 // Two separate dispatches: the overhead flag is cleared first, then the number is
                 // set, so selection observers may run once for each.

@@ -145,7 +145,7 @@ namespace RoleSettingApp.ViewModels
             {
                 // Selecting a different camera, switching between overhead and normal cameras, or
                 // any change to the camera lists re-runs both updates.
-                var self = _store
+                var selectionSubscription = _store
                 .DistinctUntilChanged(s => new
                 {
                     s.ApplicationState.SelectedCameraNo,
@@ -161,13 +161,13 @@ namespace RoleSettingApp.ViewModels
                     UpdateSliderValue(GetSelectedPtzInfo(s));
                 });
 
-                _disposables.Add(self);
+                _disposables.Add(selectionSubscription);
             }
 
             {
                 // PTZ values change independently of the camera list, so only the slider is
                 // refreshed here.
-                var self = _store
+                var ptzInfoSubscription = _store
                 .DistinctUntilChanged(s => new
                 {
                     s.DeviceState.PtzInfos,
@@ -178,7 +178,7 @@ namespace RoleSettingApp.ViewModels
                     UpdateSliderValue(GetSelectedPtzInfo(s));
                 });
 
-                _disposables.Add(self);
+                _disposables.Add(ptzInfoSubscription);
             }
         }
 

@@ -78,7 +78,7 @@ namespace RoleSettingApp.ViewModels
             // _mcoStatus is stored before the handlers run so OnDialogOpened can check it later.
             // The finished-calibration check runs again here because OnCompletedDialogOpened skips
             // while the status is Busy, so a later status change must retry it.
-            var subscribe = _store.DistinctUntilChanged(state => new { state.McoState.Status })
+            var statusSubscription = _store.DistinctUntilChanged(state => new { state.McoState.Status })
                 .Subscribe(state =>
                 {
                     _mcoStatus = state.McoState.Status;
@@ -87,11 +87,11 @@ namespace RoleSettingApp.ViewModels
                         state.CalibrationSettingState.Calibration.CalibrationResult?.Status,
                         state.McoState.Status);
                 });
-            _disposables.Add(subscribe);
+            _disposables.Add(statusSubscription);
 
             // CanExecute is recomputed whenever the calibration or either device camera list
             // changes, because validation pairs device cameras with calibration cameras.
-            var subscribe2 = _store.DistinctUntilChanged(state => new
+            var calibrationSubscription = _store.DistinctUntilChanged(state => new
                 {
                     state.CalibrationSettingState.Calibration,
                     state.DeviceState.Cameras,
@@ -101,11 +101,11 @@ namespace RoleSettingApp.ViewModels
                 {
                     UpdateCanExecute(state.CalibrationSettingState.Calibration, state.DeviceState);
                 });
-            _disposables.Add(subscribe2);
+            _disposables.Add(calibrationSubscription);
 
             // Keyed on the result's LastCompletedTime. A null result gives a null key, so a new
             // completion time is what triggers the result message.
-            var subscribe3 = _store.DistinctUntilChanged(state => new
+            var lastCompletedTimeSubscription = _store.DistinctUntilChanged(state => new
                 {
                     state.CalibrationSettingState.Calibration.CalibrationResult?.LastCompletedTime
                 })
@@ -113,17 +113,17 @@ namespace RoleSettingApp.ViewModels
                 {
                     OnCalibrationResultLastCompletedTimeChanged(state);
                 });
-            _disposables.Add(subscribe3);
+            _disposables.Add(lastCompletedTimeSubscription);
 
             // Keeps InfoMessage in step with the display unit. The field starts with the metric
             // text until this handler first runs.
-            var subscribe4 = _store.DistinctUntilChanged(state => state.McoState.DisplayUnitSettings.DisplayUnit)
+            var displayUnitSubscription = _store.DistinctUntilChanged(state => state.McoState.DisplayUnitSettings.DisplayUnit)
                 .Subscribe(state =>
                 {
                     _displayUnit = state.McoState.DisplayUnitSettings.DisplayUnit;
                     UpdateInfoMessage();
                 });
-            _disposables.Add(subscribe4);
+            _disposables.Add(displayUnitSubscription);
         }
         #endregion constructor
 

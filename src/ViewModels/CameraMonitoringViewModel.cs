@@ -172,7 +172,7 @@ namespace RoleSettingApp.ViewModels
             {
                 // Tile i gets Order i and virtual camera id i + 1 and starts as Unconnected with
                 // no camera. Subscriptions that fire before this loop find no tiles to update.
-                ImageAreas.Add(new MonitoredCamera(store, null, null, null, i, VideoStatus.Unconnected, string.Empty, null, i + 1, false)); // 順番とIDを同期
+                ImageAreas.Add(new MonitoredCamera(store, null, null, null, i, VideoStatus.Unconnected, string.Empty, null, i + OffsetFromOrderToId, false)); // 順番とIDを同期
             }
 
             // Apply the current store state now that the tiles exist.
@@ -336,7 +336,6 @@ namespace RoleSettingApp.ViewModels
             {
                 return;
             }
-            List<Camera> camList = cameraList;
             foreach (var area in ImageAreas)
             {
                 int virtualCameraId = area.Order + OffsetFromOrderToId;
@@ -353,7 +352,7 @@ namespace RoleSettingApp.ViewModels
                     : new Role();
                 // The camera for a tile is whichever device is bound to the same virtual camera
                 // id. The first match is used.
-                Camera? camera = camList.Where(w => w.VirtualCameraId == virtualCameraId).Cast<Camera>().FirstOrDefault();
+                Camera? camera = cameraList.Where(w => w.VirtualCameraId == virtualCameraId).FirstOrDefault();
 
                 MonitoredCamera? another = null;
                 MonitoredCamera? self = null;

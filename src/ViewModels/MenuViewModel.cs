@@ -170,10 +170,10 @@ namespace RoleSettingApp.ViewModels
                 // clears IsSettingEditing, so the tab does not come back still in edit mode.
                 if (currentTab == MenuTab.RoleSetting && !isDirty)
                 {
-                    var action = new RoleSetSettingEditingStateChangedAction { Value = EditState.Unedit };
-                    var action2 = new SettingEditingChangedAction { IsEditing = false };
-                    _store.Dispatch(action);
-                    _store.Dispatch(action2);
+                    var editStateAction = new RoleSetSettingEditingStateChangedAction { Value = EditState.Unedit };
+                    var settingEditingAction = new SettingEditingChangedAction { IsEditing = false };
+                    _store.Dispatch(editStateAction);
+                    _store.Dispatch(settingEditingAction);
                 }
                 UpdateMenuTabSelected(selected);
                 return;

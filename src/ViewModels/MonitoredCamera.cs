@@ -19,7 +19,6 @@ using RoleSettingApp.Common;
 using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
 using State = RoleSettingApp.Models.States.State;
-using Observablebuf = System.Collections.ObjectModel.ObservableCollection<RoleSettingApp.ViewModels.DetectionViewModel>;
 using Role = RoleSettingApp.Models.States.Role;
 
 namespace RoleSettingApp.ViewModels;
@@ -129,12 +128,12 @@ public class MonitoredCamera : MonitoringRoleSettings, IDisposable {
   /// <summary>
   /// コンストラクタ。
   /// </summary>
-  public MonitoredCamera(IStore<State> store, Camera? device, MonitoredCamera? current, MonitoredCamera? area, int e, VideoStatus videoStatus, string cameraName, Role? role, int virtualCameraId, bool isOverheadCamera) {
+  public MonitoredCamera(IStore<State> store, Camera? device, MonitoredCamera? current, MonitoredCamera? area, int order, VideoStatus videoStatus, string cameraName, Role? role, int virtualCameraId, bool isOverheadCamera) {
     // Falls back to the current thread's dispatcher when no WPF application exists.
     _uiDispatcher = System.Windows.Application.Current?.Dispatcher ?? System.Windows.Threading.Dispatcher.CurrentDispatcher;
     // Runs before _store is assigned. This works because the update only sets properties, and the
     // Order setter also raises the Row and Column notifications.
-    UpdateMonitoredCamera(device, current, area, e, videoStatus, cameraName, role, virtualCameraId, isOverheadCamera);
+    UpdateMonitoredCamera(device, current, area, order, videoStatus, cameraName, role, virtualCameraId, isOverheadCamera);
     _store = store;
     IsOverheadCamera = isOverheadCamera;
 
@@ -295,7 +294,7 @@ public class MonitoredCamera : MonitoringRoleSettings, IDisposable {
   }
 
   // 検出結果プロパティ
-  public Observablebuf Detections {
+  public ObservableCollection<DetectionViewModel> Detections {
     get => _detections;
     set => SetProperty(ref _detections, value);
   }
@@ -370,10 +369,10 @@ public class MonitoredCamera : MonitoringRoleSettings, IDisposable {
     }
   }
   // 更新用メソッド
-  public void UpdateMonitoredCamera(Camera? device, MonitoredCamera? current, MonitoredCamera? area, int e, VideoStatus videoStatus, string cameraName, Role? role, int virtualCameraId, bool isOverheadCamera) {
+  public void UpdateMonitoredCamera(Camera? device, MonitoredCamera? current, MonitoredCamera? area, int order, VideoStatus videoStatus, string cameraName, Role? role, int virtualCameraId, bool isOverheadCamera) {
     // MAC address precedence: the device's own value, then the previous tile's value, then empty.
     MacAddress = device != null ? device.MacAddressFromDevice : current != null ? current.MacAddress : string.Empty;
-    Order = e;
+    Order = order;
     CameraImage = area?.CameraImage;
     // With no device the tile always shows Unset, whatever status was passed in.
     VideoStatus = device == null ? VideoStatus.Unset : videoStatus;
@@ -440,8 +439,8 @@ public class MonitoredCamera : MonitoringRoleSettings, IDisposable {
   static Role CurrentRole(State state, int virtualCameraId) {
     // Resolves the chain active role set, then the relationship for this virtual camera, then the
     // role. A break anywhere yields an empty Role rather than null.
-    var role = state.McoState.RoleSets?.Find(x => x.Id == state.McoState.ActiveRoleSet?.Id);
-    var rel = role?.RelationshipsDiagram?.Find(x => x.VirtualCameraId == virtualCameraId);
+    var roleSet = state.McoState.RoleSets?.Find(x => x.Id == state.McoState.ActiveRoleSet?.Id);
+    var rel = roleSet?.RelationshipsDiagram?.Find(x => x.VirtualCameraId == virtualCameraId);
     return (rel is null ? null : state.McoState.Roles?.Find(x => x.Id == rel.RoleId)) ?? new();
   }
 

@@ -323,22 +323,22 @@ namespace RoleSettingApp.ViewModels
         {
             // Starting bounds for the Meter profile, written to the backing fields before any
             // subscription exists.
-            var widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _widthMinValue = widthProfile.WidthMin;
-            widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _widthMaxValue = widthProfile.WidthMax;
-            widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _heightMinValue = widthProfile.HeightMin;
-            widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _heightMaxValue = widthProfile.HeightMax;
-            widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _horizontalOffsetMinValue = widthProfile.HorizontalOffsetMin;
-            widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _horizontalOffsetMaxValue = widthProfile.HorizontalOffsetMax;
-            widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _verticalOffsetMinValue = widthProfile.VerticalOffsetMin;
-            widthProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
-            _verticalOffsetMaxValue = widthProfile.VerticalOffsetMax;
+            var meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _widthMinValue = meterProfile.WidthMin;
+            meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _widthMaxValue = meterProfile.WidthMax;
+            meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _heightMinValue = meterProfile.HeightMin;
+            meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _heightMaxValue = meterProfile.HeightMax;
+            meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _horizontalOffsetMinValue = meterProfile.HorizontalOffsetMin;
+            meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _horizontalOffsetMaxValue = meterProfile.HorizontalOffsetMax;
+            meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _verticalOffsetMinValue = meterProfile.VerticalOffsetMin;
+            meterProfile = CalibrationParameterResolver.Resolve(DisplayUnit.Meter);
+            _verticalOffsetMaxValue = meterProfile.VerticalOffsetMax;
             _noTrackAreaButtonLabels = new List<string>
             {
                 string.Format(Resources.area_n, 1),

@@ -394,12 +394,12 @@ namespace RoleSettingApp.ViewModels
             var valueRange = CalibrationParameterResolver.Resolve(DisplayUnit);
             var originWidthCm = noTrackArea.Width;
             var originHeightCm = noTrackArea.Height;
-            // Despite the Cm names, these values are clamped meters; multiplying by objScale turns
+            // These values are clamped meters; multiplying by objScale turns
             // them into unzoomed canvas units.
-            var clampedWidthCm = System.Math.Clamp(noTrackArea.Width.CmToM(), valueRange.WidthMin, valueRange.WidthMax);
-            var clampedHeightCm = System.Math.Clamp(noTrackArea.Height.CmToM(), valueRange.HeightMin, valueRange.HeightMax);
-            var clampedWidthPx = clampedWidthCm * objScale;
-            var clampedHeightPx = clampedHeightCm * objScale;
+            var clampedWidthMeter = System.Math.Clamp(noTrackArea.Width.CmToM(), valueRange.WidthMin, valueRange.WidthMax);
+            var clampedHeightMeter = System.Math.Clamp(noTrackArea.Height.CmToM(), valueRange.HeightMin, valueRange.HeightMax);
+            var clampedWidthPx = clampedWidthMeter * objScale;
+            var clampedHeightPx = clampedHeightMeter * objScale;
             // 18 / zoom × 1.2 canvas units is 21.6 px on screen at any zoom. At zoom 0.5 that is
             // 43.2 units, about 0.675 m.
             var minNameWidthPx = _objectNameSizeBase / bestScale * 1.2; // 最低限の余裕を加味して最低限の不可侵矩形を算出する
@@ -505,14 +505,12 @@ namespace RoleSettingApp.ViewModels
             var valueRange = CalibrationParameterResolver.Resolve(DisplayUnit);
             var clampedWidthPx = System.Math.Clamp(noTrackArea.Width.CmToM(), valueRange.WidthMin, valueRange.WidthMax) * objScale;
             var clampedHeightPx = System.Math.Clamp(noTrackArea.Height.CmToM(), valueRange.HeightMin, valueRange.HeightMax) * objScale;
-            var widthPx = clampedWidthPx;
-            var heightPx = clampedHeightPx;
             var minNameWidth = _objectNameSizeBase / bestScale;
             var minNameWidthPx = minNameWidth * 1.2; // 最低限の余裕を加味して最低限の不可侵矩形を算出
 
             // 名前が無理やり表示されないなら矩形サイズ拡張して名前表示する
-            widthPx = System.Math.Max(clampedWidthPx, minNameWidthPx);
-            heightPx = System.Math.Max(clampedHeightPx, minNameWidthPx);
+            var widthPx = System.Math.Max(clampedWidthPx, minNameWidthPx);
+            var heightPx = System.Math.Max(clampedHeightPx, minNameWidthPx);
             // Any growth is split evenly and subtracted from Left and Top below, keeping the
             // enlarged rectangle centred on the real area.
             var expandedWidthHalfSize = (widthPx - clampedWidthPx) / 2;

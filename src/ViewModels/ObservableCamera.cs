@@ -351,9 +351,9 @@ namespace RoleSettingApp.ViewModels
                 // Compares each offered entry with the new names; an id absent from the list
                 // counts as an empty name, so the id-0 entry never differs. Duplicate ids in
                 // virtualCameras make SingleOrDefault throw.
-                foreach(var virtualCameraId in CameraIdList)
+                foreach(var cameraIdEntry in CameraIdList)
                 {
-                    if (virtualCameraId.CameraName != (virtualCameras.SingleOrDefault( v => v.Id == virtualCameraId.CameraId)?.CameraName?? string.Empty))
+                    if (cameraIdEntry.CameraName != (virtualCameras.SingleOrDefault( v => v.Id == cameraIdEntry.CameraId)?.CameraName?? string.Empty))
                     {
                         isChanged = true;
                         break;

@@ -295,16 +295,16 @@ namespace RoleSettingApp.ViewModels
 				// Subtracts 16 from the reported width. Example for a 1000 x 400 report: height
 				// 382, width 984, width fit (984 - 8) / 2 - 2 = 486, height limit ≈ 638.2, so each
 				// tile gets 486 x 273.375.
-				ListViewWidth = Math.Max(0, _lastSize.Width - AspectW);
+				ListViewWidth = Math.Max(0, _lastSize.Width - DisPlayWidthMargine);
 
 				// Compute the image width that fits within ListItem width.
 				var fit = CalculateListViewSize(ListViewWidth);
 				
 				// Compute maximum width that satisfies the height constraint.
-				var maxHeight = CalculateMaxWidthFromHeight(ListViewHeight);
+				var maxWidth = CalculateMaxWidthFromHeight(ListViewHeight);
 
 				// Use the smaller value to stay within both constraints.
-				var width = Math.Min(fit, maxHeight);
+				var width = Math.Min(fit, maxWidth);
 
 				// With a 1000 x 250 report the height limit wins instead: 232 - 23 = 209 gives
 				// width ≈ 371.6, smaller than the 486 fit, so each tile becomes about 371.6 x 209.
@@ -415,7 +415,7 @@ namespace RoleSettingApp.ViewModels
                 var selectedRole = new Role();
 
                 // Get camera is the same element as the index value.
-                var devices = cameraList.Where(w => w.Id == overheadCameraId).Cast<Camera>();
+                var devices = cameraList.Where(w => w.Id == overheadCameraId);
                 var camera = devices.FirstOrDefault();
 
                 MonitoredCamera? oldMonitoredCamera = null;

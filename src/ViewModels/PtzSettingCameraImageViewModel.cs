@@ -377,8 +377,8 @@ namespace RoleSettingApp.ViewModels
         private void DispatchClickCenteringAction(ClickedInfo clickedInfo)
         {
             var cameras = _store.GetState().DeviceState.Cameras;
-            var overheadCamera = _store.GetState().DeviceState.OverheadCameras;
-            var allCameras = cameras.Concat(overheadCamera);
+            var overheadCameras = _store.GetState().DeviceState.OverheadCameras;
+            var allCameras = cameras.Concat(overheadCameras);
             var camera = allCameras.FirstOrDefault(c => c.MacAddressFromDevice == _macAddress);
 
             if (camera != null && ImageArea != null)
@@ -439,11 +439,11 @@ namespace RoleSettingApp.ViewModels
             set { SetProperty(ref _address, value); }
         }
 
-        private string _deviceType = string.Empty;
+        private string _modelName = string.Empty;
         public string ModelName
         {
-            get { return _deviceType; }
-            set { SetProperty(ref _deviceType, value); }
+            get { return _modelName; }
+            set { SetProperty(ref _modelName, value); }
         }
         private DelegateCommand<ClickedInfo> _onMouseUp;
         /// <summary>

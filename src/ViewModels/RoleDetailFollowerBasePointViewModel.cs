@@ -59,7 +59,7 @@ namespace RoleSettingApp.ViewModels
         public DelegateCommand<BasePoint?> OnBasePointChanged =>
             _onBasePointChanged ??= new DelegateCommand<BasePoint?>(value =>
             {
-                ChangeFollowTarget(value);
+                ChangeBasePoint(value);
             },
             _ => CanChangeBasePoint)
             .ObservesProperty(() => CanChangeBasePoint);
@@ -127,7 +127,7 @@ namespace RoleSettingApp.ViewModels
         /// フォロワー設定の基準点を変更する。
         /// </summary>
         /// <param name="value">基準点</param>
-        private void ChangeFollowTarget(BasePoint? value)
+        private void ChangeBasePoint(BasePoint? value)
         {
             // A null selection is sent as default(BasePoint).
             DispatchAction(new RoleDetailFollowBasePointChangedAction { Id = CurrentRoleId, Value = value ?? default });

@@ -418,8 +418,8 @@ namespace RoleSettingApp.ViewModels
             // if nothing matches the method returns null.
             int roleset = state.RoleSettingState.RoleSetId;
             int linkedRoleId = RoleUtils.GetLeader(currentRoleId, state.RoleSetSettingState.RoleSetList, roleset);
-            var role = state.RoleSettingState.RoleList.Where(role => role.Id == linkedRoleId).ToList();
-            return role.Count > 0 ? role[0] : null;
+            var matchingRoles = state.RoleSettingState.RoleList.Where(role => role.Id == linkedRoleId).ToList();
+            return matchingRoles.Count > 0 ? matchingRoles[0] : null;
         }
 
     }

@@ -266,7 +266,7 @@ namespace RoleSettingApp.ViewModels
             // The cast truncates toward zero, so 5.9 becomes 5. This runs on each thumb movement
             // and after every store update.
             CurrentFollowerTargetSizeState = (int)CurrentFollowerTargetSize;
-            CurrentFollowerTargetSizeIcon = TargetSizeIconMapper.MapIntToTargetSizeEnum((int)CurrentFollowerTargetSizeState);
+            CurrentFollowerTargetSizeIcon = TargetSizeIconMapper.MapIntToTargetSizeEnum(CurrentFollowerTargetSizeState);
         }
     }
 }

@@ -115,7 +115,7 @@ namespace RoleSettingApp.ViewModels
     /// Followの顔向きのパラメータを変更 可か
     /// グループ化状態で構図種類リストの配置変更を禁止とする
     /// </summary>
-    private bool _canFaceDetectionParams;
+    private bool _canFaceDirectionParams;
 
     /// <summary>
     /// Followの任意構図のパラメータを変更 可か
@@ -542,8 +542,8 @@ namespace RoleSettingApp.ViewModels
     {
       // Set only from the selected row in UpdateSelectedRow; it gates the four face-direction
       // commands instead of CanDetailChange.
-      get => _canFaceDetectionParams;
-      set => SetProperty(ref _canFaceDetectionParams, value);
+      get => _canFaceDirectionParams;
+      set => SetProperty(ref _canFaceDirectionParams, value);
     }
 
     /// <summary>

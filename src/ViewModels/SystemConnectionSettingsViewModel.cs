@@ -114,7 +114,7 @@ namespace RoleSettingApp.ViewModels
 		}
 		public DelegateCommand OnApplyButtonClicked
 		{
-			get => _onApplyButtonClicked ?? (_onApplyButtonClicked = new DelegateCommand(DispatchEditRoleSetSettingAction));
+			get => _onApplyButtonClicked ?? (_onApplyButtonClicked = new DelegateCommand(DispatchSystemConnectionApplyAction));
 		}
 		public DelegateCommand OnClearButtonClicked
 		{
@@ -188,7 +188,7 @@ namespace RoleSettingApp.ViewModels
 			PortNo = state.ApplicationState.SystemConnection.PortNo.ToString();
 			_store.Dispatch(new SettingEditingChangedAction { IsEditing = false });
 		}
-		private void DispatchEditRoleSetSettingAction()
+		private void DispatchSystemConnectionApplyAction()
 		{
 			// The flag is cleared before dispatching, so any SystemConnection change the apply
 			// action produces flows back into the fields through the subscription.

@@ -492,11 +492,11 @@ namespace RoleSettingApp.ViewModels
             }
 
             // 仮想カメラ名が入っているものをカウント
-            var senarioSetting = virtualCameraList.Count(vc => !string.IsNullOrEmpty(vc.CameraName));
+            var namedCameraCount = virtualCameraList.Count(vc => !string.IsNullOrEmpty(vc.CameraName));
 
             // Counts named cameras in the store's list, not in the rows, and the denominator is
             // the fixed 6; for example, three named store entries give "(3/6)".
-            VirtualCameraCount = $"({senarioSetting}/{6})";
+            VirtualCameraCount = $"({namedCameraCount}/{6})";
         }
 
         /// <summary>
@@ -598,12 +598,11 @@ namespace RoleSettingApp.ViewModels
             // Needs a non-empty IPv4 address, a positive port and one of three active statuses. A
             // null connection makes the lifted `PortNo > 0` comparison false, so the result is
             // false.
-            var result = !string.IsNullOrEmpty(conn?.Address?.V4) &&
+            return !string.IsNullOrEmpty(conn?.Address?.V4) &&
                 conn?.PortNo > 0 &&
                 (state == MachineStatus.Disconnecting ||
                  state == MachineStatus.Connecting ||
                  state == MachineStatus.Connected);
-            return result;
         }
 
         /// <summary>
@@ -613,8 +612,7 @@ namespace RoleSettingApp.ViewModels
         /// <returns>位置指定可/不可</returns>
         private bool CanSelectRole(int id, List<VirtualCamera> virtualCameraList, EditState state)
         {
-            var result = virtualCameraList.Any(vc => (state == EditState.Editing && vc.Id == id));
-            return result;
+            return virtualCameraList.Any(vc => (state == EditState.Editing && vc.Id == id));
         }
 
         private bool IsRoleWarn(int cameraId, int currentRoleSetId, List<RoleSet> currentRoleSetList, List<VirtualCamera> virtualCameraList, List<Role> roleList)
