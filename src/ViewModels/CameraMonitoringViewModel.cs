@@ -89,6 +89,16 @@ namespace RoleSettingApp.ViewModels
             // one. List-valued keys compare by reference, so replacing a list triggers a refresh
             // and changing a list in place does not.
             _store = store;
+
+            // 表示エリアの作成
+            for (int i = 0; i < 6; i++)
+            {
+                // Tile i gets Order i and virtual camera id i + 1 and starts as Unconnected with
+                // no camera. The tiles exist before the subscriptions below, so the current state
+                // each of them replays on subscribing reaches the tiles.
+                ImageAreas.Add(new MonitoredCamera(store, null, null, null, i, VideoStatus.Unconnected, string.Empty, null, i + OffsetFromOrderToId, false)); // 順番とIDを同期
+            }
+
             // Videoの差分監視
             _store
                 .DistinctUntilChanged(x => x.VideoState)
@@ -166,20 +176,6 @@ namespace RoleSettingApp.ViewModels
                     state.McoState.ActiveRoleSet.Id,
                     state.ApplicationState.IsFpsLimited,
                     state.ApplicationState.IsSamePc));
-
-            // 表示エリアの作成
-            for (int i = 0; i < 6; i++)
-            {
-                // Tile i gets Order i and virtual camera id i + 1 and starts as Unconnected with
-                // no camera. Subscriptions that fire before this loop find no tiles to update.
-                ImageAreas.Add(new MonitoredCamera(store, null, null, null, i, VideoStatus.Unconnected, string.Empty, null, i + OffsetFromOrderToId, false)); // 順番とIDを同期
-            }
-
-            // Apply the current store state now that the tiles exist.
-            var current = _store.GetState();
-            ApplyChange(current.DeviceState.Cameras, current.McoState.Roles, current.McoState.ActiveRoleSet.Id, current.McoState.VirtualCameras, current.McoState.RoleSets, current.VideoState.ImageList);
-            CameraStateChanged(current.DeviceState.Cameras);
-            ApplyFailSafeChange(current.McoState.Status, current.McoState.ActiveRoleSet.Id, current.RoleSetSettingState.RoleSetList, current.RoleSettingState.RoleList, current.McoState?.AdjustmentMethod?.CompositionAdjustment, current.DeviceState.Cameras);
 
         }
 

@@ -187,31 +187,10 @@ namespace RoleSettingApp.ViewModels
         public OverheadCameraMonitoringViewModel(IStore<State> store)
 		{
 			_store = store;
-			// DistinctUntilChanged compares each VideoState with the previous one using its
-			// default equality, so the handler runs only when a different VideoState arrives; it
-			// also passes the current overhead camera list for MAC matching.
-			_store.DistinctUntilChanged(state => state.VideoState).Subscribe(
-				state =>
-				{
-					VideoStateChanged(state.VideoState.ImageList, state.DeviceState.OverheadCameras, state.VideoState.ChangeType);
-				});
-			// CameraStateChanged runs after ApplyChange, so its Unconnected status and cleared
-			// image are the last values written for unconnectable cameras.
-			_store.DistinctUntilChanged(state => state.DeviceState.OverheadCameras).Subscribe(
-				state =>
-				{
-					ApplyChange(state.DeviceState.OverheadCameras, state.VideoState.ImageList);
-                    CameraStateChanged(state.DeviceState.OverheadCameras);
-                });
-			_store.DistinctUntilChanged(state => state.ApplicationState.IsDetectionVisualizationVisible).Subscribe(
-				state =>
-				{
-					IsDetectionVisualizationVisibleChanged(state.ApplicationState.IsDetectionVisualizationVisible);
-				});
-			
 			// The first tile has order 0 and overhead camera id 1; it starts with no camera,
 			// Unconnected status and an empty label, and stays a placeholder until ApplyChange
-			// binds it.
+			// binds it. Both tiles exist before the subscriptions below, so the current state each
+			// of them replays on subscribing reaches the tiles.
 			ImageAreas.Add(
 				new MonitoredCamera(store,
 					                  null,
@@ -236,11 +215,27 @@ namespace RoleSettingApp.ViewModels
 					                  null,
 					                  1 + OffsetFromOrderToId,
 					                  false));
-
-			// Apply the current store state now that the tiles exist.
-			var current = _store.GetState();
-			ApplyChange(current.DeviceState.OverheadCameras, current.VideoState.ImageList);
-			CameraStateChanged(current.DeviceState.OverheadCameras);
+			// DistinctUntilChanged compares each VideoState with the previous one using its
+			// default equality, so the handler runs only when a different VideoState arrives; it
+			// also passes the current overhead camera list for MAC matching.
+			_store.DistinctUntilChanged(state => state.VideoState).Subscribe(
+				state =>
+				{
+					VideoStateChanged(state.VideoState.ImageList, state.DeviceState.OverheadCameras, state.VideoState.ChangeType);
+				});
+			// CameraStateChanged runs after ApplyChange, so its Unconnected status and cleared
+			// image are the last values written for unconnectable cameras.
+			_store.DistinctUntilChanged(state => state.DeviceState.OverheadCameras).Subscribe(
+				state =>
+				{
+					ApplyChange(state.DeviceState.OverheadCameras, state.VideoState.ImageList);
+                    CameraStateChanged(state.DeviceState.OverheadCameras);
+                });
+			_store.DistinctUntilChanged(state => state.ApplicationState.IsDetectionVisualizationVisible).Subscribe(
+				state =>
+				{
+					IsDetectionVisualizationVisibleChanged(state.ApplicationState.IsDetectionVisualizationVisible);
+				});
 		}
 
         //-------------------------
