@@ -571,14 +571,7 @@ namespace RoleSettingApp.Models.Middlewares
 				// started.
 				if (token.IsCancellationRequested || !_cameraProtocolFactory.ExistsCameraProtocol(macAddress))
 				{
-					lock (_tokenLock)
-					{
-						if (_tokenTable.TryGetValue(macAddress, out var current) && current == source)
-						{
-							_tokenTable.Remove(macAddress);
-							source.Dispose();
-						}
-					}
+					ReleaseOwnSource();
 					if (!token.IsCancellationRequested)
 					{
 						CloseSession(p);
@@ -599,14 +592,7 @@ namespace RoleSettingApp.Models.Middlewares
 					 }
 					 else if (token.IsCancellationRequested)
 					 {
-						 lock (_tokenLock)
-						 {
-							 if (_tokenTable.TryGetValue(macAddress, out var current) && current == source)
-							 {
-								 _tokenTable[macAddress].Dispose();
-								 _tokenTable.Remove(macAddress);
-							 }
-						 }
+						 ReleaseOwnSource();
 					 }
 					 else
 					 {
@@ -616,6 +602,20 @@ namespace RoleSettingApp.Models.Middlewares
 						 }, null);
 					 }
 				 }, token);
+
+				// Disposes and drops this MAC's table entry only while it is still this poll's own
+				// source; one that a newer poll has put in its place is left alone.
+				void ReleaseOwnSource()
+				{
+					lock (_tokenLock)
+					{
+						if (_tokenTable.TryGetValue(macAddress, out var current) && current == source)
+						{
+							_tokenTable.Remove(macAddress);
+							source.Dispose();
+						}
+					}
+				}
 			}
 		}
 
