@@ -763,8 +763,8 @@ public class AnalysisDrawingAreaViewModel : BindableBase
     }
 
     /// <summary>
-    /// Strips every non-camera item, drops cameras whose ID is gone, and updates surviving camera
-    /// items in place so the same instances stay in Items. New cameras are appended. Afterwards
+    /// Strips every non-camera item, updates camera items matched by ID in place so the same
+    /// instances stay in Items, appends new cameras and drops the unmatched ones. Afterwards
     /// Items holds only cameras, and SortAndInsertItems puts the rest back in front of them.
     /// </summary>
     private void UpdateCameraItems(List<CameraObject>? newCameraList)
@@ -780,16 +780,6 @@ public class AnalysisDrawingAreaViewModel : BindableBase
         {
             Items.Clear();
             return;
-        }
-
-        // A snapshot is taken with ToList, so removing items inside the loop does not change the
-        // collection being enumerated.
-        foreach (var item in Items.OfType<CameraObject>().ToList())
-        {
-            if (!newCameraList.Any(x => x.ID == item.ID))
-            {
-                Items.Remove(item);
-            }
         }
 
         var matched = new HashSet<CameraObject>();
@@ -829,6 +819,9 @@ public class AnalysisDrawingAreaViewModel : BindableBase
             }
         }
 
+        // Cameras left unmatched, whose ID is gone or which outnumber the new cameras with their
+        // ID, are dropped. A snapshot is taken with ToList, so removing items inside the loop does
+        // not change the collection being enumerated.
         foreach (var item in Items.OfType<CameraObject>().Where(x => !matched.Contains(x)).ToList())
         {
             Items.Remove(item);
