@@ -221,6 +221,7 @@ public class HttpClientDelegater : IDelegateHttpClient
     /// <summary>
     /// SslOptionsのRemoteCertificateValidationCallback内で証明書の検証結果をSslPolicyErrorsへ代入する
     /// デフォルトのHttpClient生成
+    /// A certificate with any error is refused; the errors are still recorded.
     /// </summary>
     private System.Net.Http.HttpClient CreateClient(string macAddress, ConnectionIpType ipType, bool isLong)
     {
@@ -239,7 +240,7 @@ public class HttpClientDelegater : IDelegateHttpClient
                     RemoteCertificateValidationCallback = (sender, certificate, chain, errors) =>
                     {
                         SslPolicyErrors = errors;
-                        return true;
+                        return errors == SslPolicyErrors.None;
                     }
                 }
             });
@@ -251,6 +252,7 @@ public class HttpClientDelegater : IDelegateHttpClient
     /// <summary>
     /// ユーザー名・パスワード認証ありのHttpClient生成
     /// SslPolicy対応
+    /// A certificate with any error is refused, so the credentials are never sent to it.
     /// </summary>
     private System.Net.Http.HttpClient CreateClient(string macAddress, string userName, string password, ConnectionIpType ipType, bool isLong)
     {
@@ -269,7 +271,7 @@ public class HttpClientDelegater : IDelegateHttpClient
                     RemoteCertificateValidationCallback = (sender, certificate, chain, errors) =>
                     {
                         SslPolicyErrors = errors;
-                        return true;
+                        return errors == SslPolicyErrors.None;
                     }
                 }
             });
