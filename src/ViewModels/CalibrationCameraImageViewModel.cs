@@ -197,9 +197,9 @@ namespace RoleSettingApp.ViewModels
                     // The key is an anonymous type, so a change in either the selected number or
                     // the overhead flag runs this handler.
                     Camera? camera =GetSelectedCamera(state);
+                    IsOverheadCamera = state.CalibrationSettingState.IsOverheadCamera;
                     ConvertCameraStateToVideoStatus(camera,state.VideoState.ImageList);
                     UpdateCameraInfo(camera, state.VideoState.ImageList);
-                    IsOverheadCamera = state.CalibrationSettingState.IsOverheadCamera;
                 });
             _disposables.Add(calibrationCameraListRowSelectedObserver);
 

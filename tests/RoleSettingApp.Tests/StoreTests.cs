@@ -87,6 +87,19 @@ public class StoreTests
     }
 
     [Fact]
+    public void J19_CalibrationImage_SwitchedToTheOverheadCameraOfTheSameNumber_ShowsItAsOverhead()
+    {
+        var store = NewStore();
+        var image = new CalibrationCameraImageViewModel(store);
+        store.Dispatch(new CameraRowSelectedActions { SelectedCameraNo = 1 });
+
+        // The overhead camera list's selection of its camera 1.
+        store.Dispatch(new CalibrationCameraListRowSelectedAction { IsOverheadCamera = true });
+        store.Dispatch(new CameraRowSelectedActions { SelectedCameraNo = 1 });
+        Assert.True(image.ImageArea.IsOverheadCamera);
+    }
+
+    [Fact]
     public void Store_NewSubscriberGetsCurrentStateThenEachNewState()
     {
         var store = NewStore();
