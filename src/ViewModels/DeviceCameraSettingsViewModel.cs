@@ -84,6 +84,17 @@ namespace RoleSettingApp.ViewModels
 
             _dialogService = dialogService;
 
+            // Slots are created once with IDs 1 through 6 and are never added or removed; store
+            // data only fills or empties them. Each row is given DeduplicateCameraIdOnChanged as
+            // the callback through which it reports itself as changed. They are made before the
+            // subscriptions below, so each subscription's first push of the current state fills
+            // them.
+            foreach (int id in Enumerable.Range(1, 6))
+            {
+                Camera camera = new Camera() { Id = id };
+                CameraList.Add(new ObservableCamera(camera, _store, _dialogService, DeduplicateCameraIdOnChanged));
+            }
+
             // Handle kept so OnDialogClosed can stop camera updates. DistinctUntilChanged compares
             // the List reference, so the handler runs only when state holds a different list
             // object; in-place changes to the same list are not seen.
@@ -101,15 +112,6 @@ namespace RoleSettingApp.ViewModels
             {
                 UpdateStatus(state.McoState.Status);
             });
-
-            // Slots are created once with IDs 1 through 6 and are never added or removed; store
-            // data only fills or empties them. Each row is given DeduplicateCameraIdOnChanged as
-            // the callback through which it reports itself as changed.
-            foreach (int id in Enumerable.Range(1, 6))
-            {
-                Camera camera = new Camera() { Id = id };
-                CameraList.Add(new ObservableCamera(camera, _store, _dialogService, DeduplicateCameraIdOnChanged));
-            }
         }
         #endregion
 

@@ -8,6 +8,7 @@ using RoleSettingApp.Actions;
 using RoleSettingApp.Models.Middlewares;
 using RoleSettingApp.Models.States;
 using RoleSettingApp.Tests.Support;
+using RoleSettingApp.ViewModels;
 using Xunit;
 using static RoleSettingApp.Tests.Support.StandInHarness;
 using CameraState = RoleSettingApp.Models.States.CameraState;
@@ -37,6 +38,9 @@ public class EdgeBoxCameraTests : IDisposable
         _h.ExpectEdgeBox("device/cameras", j => Ids(j).SequenceEqual([1, 2]) && (int?)Camera(j, 2)?["cameraConnectionInformation"]?["port"] == b.Port,
             "the EdgeBox holds both cameras");
         _h.ExpectEdgeBox("mco/cameras", j => Ids(j).SequenceEqual([1, 2]), "the EdgeBox adds an auto-controlled camera for each");
+        // The device camera settings opened now show both in their slots.
+        var dialog = _h.Ui.Invoke(() => new DeviceCameraSettingsViewModel(_h.Store, _h.Dialogs));
+        Assert.Equal([a.Address, b.Address, "", "", "", ""], dialog.CameraList.Select(c => c.CameraIPv4Address));
 
         var edited = _h.State.DeviceState.Cameras.Single(c => c.Id == 1).DeepCopy();
         edited.Position = new Position { X = 100, Y = 200, Z = 300 };
