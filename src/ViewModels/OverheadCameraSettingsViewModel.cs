@@ -119,6 +119,15 @@ namespace RoleSettingApp.ViewModels
             _store = store;
             _dialogService = dialogService;
 
+            // Slots pair with store cameras by comparing Id.ToString() to CameraNo, so this slot
+            // pairs with the store camera whose Id is 1. The slots are made before the
+            // subscriptions below, so each subscription's first push of the current state fills
+            // them.
+            OverheadCamera oc1 = new OverheadCamera() { Id = 1 };
+            CameraList.Add(new ObservableOverheadCamera(oc1, _store));
+            OverheadCamera oc2 = new OverheadCamera() { Id = 2 };
+            CameraList.Add(new ObservableOverheadCamera(oc2, _store));
+
             // Each subscription reacts only when its projected value changes, not on every store
             // update.
             _isSettingEditingUnsubscriber = _store.DistinctUntilChanged(state => state.ApplicationState.IsSettingEditing).Subscribe(state =>
@@ -134,13 +143,6 @@ namespace RoleSettingApp.ViewModels
             {
                 UpdateStatus(state.McoState.Status);
             });
-
-            // Slots pair with store cameras by comparing Id.ToString() to CameraNo, so this slot
-            // pairs with the store camera whose Id is 1.
-            OverheadCamera oc1 = new OverheadCamera() { Id = 1 };
-            CameraList.Add(new ObservableOverheadCamera(oc1, _store));
-            OverheadCamera oc2 = new OverheadCamera() { Id = 2 };
-            CameraList.Add(new ObservableOverheadCamera(oc2, _store));
         }
 
         public bool CanCloseDialog() => true;

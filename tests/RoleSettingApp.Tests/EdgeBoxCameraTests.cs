@@ -82,6 +82,9 @@ public class EdgeBoxCameraTests : IDisposable
             new UpdateOverheadCamerasRequestedAction { ModifyList = [camera], RemoveList = [] });
         _h.Expect(s => IsConnected(s.DeviceState.OverheadCameras.SingleOrDefault(), a), "the overhead camera is connected");
         _h.ExpectEdgeBox("mco/overhead-cameras", j => (int?)Camera(j, 1)?["position"]?["y"] == -300, "the EdgeBox holds it");
+        // The overhead camera settings opened now show it in its slot.
+        var dialog = _h.Ui.Invoke(() => new OverheadCameraSettingsViewModel(_h.Store, _h.Dialogs));
+        Assert.Equal([a.Address, ""], dialog.CameraList.Select(c => c.CameraIPv4Address));
 
         var edited = _h.State.DeviceState.OverheadCameras.Single().DeepCopy();
         edited.Position = new Position { X = 50, Y = -300, Z = 400 };
